@@ -99,7 +99,7 @@ public class FileManager_IsolatedStorage : FileManager
     {
         string rooted_base = getWinPath(name);
 
-        return Directory.GetDirectories(rooted_base, "*").Select(s => s.Remove(0, rooted_base.Length).Trim('\\')).ToArray();   
+        return Directory.GetDirectories(rooted_base, "*").Select(s => s.Remove(0, rooted_base.Length).Trim('\\', '/')).ToArray();   
     }
 
 

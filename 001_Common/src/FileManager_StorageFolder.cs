@@ -149,8 +149,8 @@ public class FileManager_StorageFolder : FileManager
         string rooted_base = getWinPath(name);
 
         // Lists folders at every depth below name. Each one is made relative by cutting the rooted
-        // prefix and trimming backslashes.
-        return Directory.GetDirectories(rooted_base, "*", SearchOption.AllDirectories).Select(s => s.Remove(0, rooted_base.Length).Trim('\\')).ToArray();       
+        // prefix and trimming separators.
+        return Directory.GetDirectories(rooted_base, "*", SearchOption.AllDirectories).Select(s => s.Remove(0, rooted_base.Length).Trim('\\', '/')).ToArray();       
     }
 
     #endregion
@@ -231,9 +231,9 @@ public class FileManager_StorageFolder : FileManager
 
     protected override void DirectoryRecursiveActionDirs(string dirname, Action<string> par)
     {
-        foreach (string dir in Directory.GetDirectories(dirname + "/*"))
+        foreach (string dir in Directory.GetDirectories(getWinPath(dirname), "*", SearchOption.AllDirectories))
         {
-            par(dirname + "/" + dir);
+            par(dirname + "/" + Path.GetRelativePath(getWinPath(dirname), dir));
         }
     }
 
@@ -365,7 +365,7 @@ public static class BinaryExt
     {
         using (MemoryStream ms = new MemoryStream())
         {
-            using (BinaryWriter writer = new BinaryWriter(ms))
+            using (BinaryWriter writer = new BinaryWriter(ms, Encoding.UTF8, true))
                 obj.binary_write(writer);
 
             ms.Position = 0;

@@ -2,13 +2,8 @@ using System;
 using Android.Content;
 using Android.App;
 using Android.Runtime;
-using Android.Widget;
 using Android.OS;
-using Android.Database;
-using Android.Net;
-using Android.Provider;
 using System.Threading.Tasks;
-using System.Diagnostics;
 
 	public class Show_Dialog
 	{

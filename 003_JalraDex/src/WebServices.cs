@@ -1,10 +1,6 @@
 using System;
 using Azure;
-using CJ.Lib.HammerAndBelt;
 using Common;
-using CommonDevice;
-using Interpreters;
-using SmartRequests;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using System.Globalization;

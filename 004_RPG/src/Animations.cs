@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Sprite = RPG.BasicSprite;
 using System.Linq;
 using System.Text.RegularExpressions;
 

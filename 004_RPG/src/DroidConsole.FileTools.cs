@@ -44,18 +44,18 @@ public static class FileTools {
 	public static SaveException storage_error = null;
 	public static void Init(string gameName) {
 		name = gameName;
-		Init(SaveMethod.StorageFolder);
+		Init(SaveMethod.STORAGEFOLDER);
 		initialized = true;
 	}
 
 	public static void Init(SaveMethod defaultMethod) {
 		switch(defaultMethod) {
-			case(SaveMethod.None): break; // do nothing
-			case(SaveMethod.IsolatedStorage):
+			case(SaveMethod.NOTSET): break; // do nothing
+			case(SaveMethod.ISOLATEDSTORAGE):
 				setSaveManager(new FileManager_IsolatedStorage());
 				setContentManager(new FileManager_IsolatedStorage());
 				break;
-			case(SaveMethod.StorageFolder):
+			case(SaveMethod.STORAGEFOLDER):
 				setSaveManager(new FileManager_StorageFolder(SystemPaths.UserDataFolder(name,true),true));
 				setContentManager(new FileManager_StorageFolder(SystemPaths.ApplicationSupportFolder(name,true),false));
 				setOldManager(new FileManager_StorageFolder(SystemPaths.CacheFolder(name,true),false));

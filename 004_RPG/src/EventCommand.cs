@@ -6,6 +6,14 @@ using Android.Runtime;
 
 namespace RPG
 {
+	/// <summary>
+	/// Kinds of the parameters that EventCommand and MoveCommand keep in typed lists.
+	/// </summary>
+	public enum T
+	{
+		ints, int64s, strings, bools, sEs, bGMs, moveCommands, moveRoutes, arrays, mEs, bGSs, colors, tones
+	}
+
 	// コモンイベント
 	[Preserve(AllMembers=true)]
 	public class CommonEvent : IBinarizable

@@ -132,7 +132,7 @@ namespace RPG
 			}
 		}
 
-		public override System.IO.Stream OpenStream (string assetName)
+		protected override System.IO.Stream OpenStream (string assetName)
 		{
 			string fileName = assetName;
 			string assetName_noxnb = assetName;
@@ -177,12 +177,12 @@ namespace RPG
 		/// </summary>
 		/// <returns>The path rooted.</returns>
 		/// <param name="originalAssetName">Original asset name.</param>
-		public override string MakePathRooted (string originalAssetName)
+		public string MakePathRooted (string originalAssetName)
 		{
 			if (FileTools.Content.FileExists (originalAssetName))
 				return FileTools.Content.getWinPath (originalAssetName);
 			else
-				return base.MakePathRooted (originalAssetName);
+				return Path.Combine (RootDirectory, originalAssetName);
 		}
 
 		/// <summary>

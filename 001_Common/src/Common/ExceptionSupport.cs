@@ -25,7 +25,7 @@ namespace Common {
 				}
 
 				Show_Dialog popup = new Show_Dialog(Activity);
-				await popup.ShowDialog(title, text, canceable: true, button1: Show_Dialog.MessageResult.OK, button2: Show_Dialog.MessageResult.NONE, button3: Show_Dialog.MessageResult.NONE, icon: Android.Resource.Attribute.AlertDialogIcon);
+				await popup.ShowDialog(title, text, SetCancelable: true, PositiveButton: Show_Dialog.MessageResult.OK, NegativeButton: Show_Dialog.MessageResult.NONE, NeutralButton: Show_Dialog.MessageResult.NONE, IconAttribute: Android.Resource.Attribute.AlertDialogIcon);
 			} catch (Exception) {
 				if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
 				return false;
@@ -50,7 +50,7 @@ namespace Common {
 				var exceptionUnwinder = ExceptionDispatchInfo.Capture(exc);
 				var text = exc.ToString();
 				save_text_to_clipboard(text);
-				popup.ShowDialog("Exception thrown", text, canceable: false, button1: Show_Dialog.MessageResult.OK, button2: Show_Dialog.MessageResult.NONE, button3: Show_Dialog.MessageResult.NONE, icon: Android.Resource.Attribute.AlertDialogIcon)
+				popup.ShowDialog("Exception thrown", text, SetCancelable: false, PositiveButton: Show_Dialog.MessageResult.OK, NegativeButton: Show_Dialog.MessageResult.NONE, NeutralButton: Show_Dialog.MessageResult.NONE, IconAttribute: Android.Resource.Attribute.AlertDialogIcon)
 					.ContinueWith(x => ErrorMessageDismissed(exceptionUnwinder));
 			} catch(Exception) {
 				if (System.Diagnostics.Debugger.IsAttached) {
@@ -60,6 +60,11 @@ namespace Common {
 		}
 
 		public static Android.App.Activity Activity;
+
+		static void save_text_to_clipboard(string text) {
+			var clipboard = (Android.Content.ClipboardManager)Activity.GetSystemService(Android.Content.Context.ClipboardService);
+			clipboard.Text = text;
+		}
 
 		/// <summary>
 		/// Passes every exception of a faulted task to <see cref="UncaughtTaskExceptionHandler"/>.
@@ -122,7 +127,7 @@ namespace Common {
 			ExceptionDispatchInfo capture = ExceptionDispatchInfo.Capture(exc);
 			string text = exc.ToString();
 			save_text_to_clipboard(text);
-			popup.ShowDialog("Exception thrown", text, canceable: false, button1: Show_Dialog.MessageResult.OK, button2: Show_Dialog.MessageResult.NONE, button3: Show_Dialog.MessageResult.NONE, icon: Android.Resource.Attribute.AlertDialogIcon)
+			popup.ShowDialog("Exception thrown", text, SetCancelable: false, PositiveButton: Show_Dialog.MessageResult.OK, NegativeButton: Show_Dialog.MessageResult.NONE, NeutralButton: Show_Dialog.MessageResult.NONE, IconAttribute: Android.Resource.Attribute.AlertDialogIcon)
 				.ContinueWith(x => ErrorMessageDismissed(capture));
 		}
 

@@ -1,0 +1,27 @@
+// Stand-in for Mono.Android's Java.Lang and Java.IO types: only the members the project calls.
+namespace Java.Lang
+{
+	public class Object { }
+
+	public sealed class Boolean : Object
+	{
+		public Boolean(bool value) { Value = value; }
+		public bool Value { get; private set; }
+	}
+
+	/// <summary>A Java exception as Xamarin surfaces it: a .NET exception.</summary>
+	public class Exception : System.Exception
+	{
+		public Exception() { }
+		public Exception(string message) : base(message) { }
+	}
+}
+
+namespace Java.IO
+{
+	public class File : Java.Lang.Object
+	{
+		public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
+		public string AbsolutePath { get; private set; }
+	}
+}
