@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Reflection;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Runtime;
@@ -28,6 +30,8 @@ namespace Tests
 			Console.SetOut(TextWriter.Synchronized(output));
 			Console.SetIn(input);
 			ExceptionSupport.Activity = new Android.App.Activity();
+			// handlers that an earlier game start subscribed would answer first
+			typeof(AndroidEnvironment).GetField(nameof(AndroidEnvironment.UnhandledExceptionRaiser), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 
 		public void Dispose()
@@ -82,6 +86,20 @@ namespace Tests
 			{
 				AndroidEnvironment.UnhandledExceptionRaiser -= handler;
 			}
+		}
+
+		[Fact]
+		public void CrashHandlingShowsAnUnhandledExceptionOnce()
+		{
+			ExceptionSupport.SubscribeMultiThreadCrashHandling();
+			var error = new InvalidOperationException("unhandled on the UI thread");
+			var thrown = Task.Run(() => ExceptionSupport.Activity.RunOnUiThread(() => throw error));
+			WaitForOutput("[Exception thrown] System.InvalidOperationException: unhandled on the UI thread");
+			input.Answers.Add("OK");
+			Assert.True(thrown.Wait(10000));
+			// dismissed, it is rethrown on the UI thread: already shown, it is left unhandled this time
+			Thread.Sleep(500);
+			Assert.Single(output.ToString().Split("[Exception thrown]").Skip(1));
 		}
 
 		[Fact]

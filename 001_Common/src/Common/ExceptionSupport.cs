@@ -7,7 +7,8 @@ using System.Threading.Tasks;
 namespace Common {
 	public static partial class ExceptionSupport {
 		public static Action<object> UncaughtTaskExceptionHandler;
-		// table which contains keys of exceptions that have already had <ShowException> called
+		// table which contains the exceptions that have already had <ShowException> called (the objects
+		// themselves: an exception's text grows each time it is rethrown)
 		static HashSet<object> shownExceptions = new HashSet<object>();
 
 		internal static int SkipException = 0;
@@ -95,8 +96,8 @@ namespace Common {
 		}
 
 		static void AndroidEnvironment_UnhandledExceptionRaiser(object sender, RaiseThrowableEventArgs args) {
-			if (!shownExceptions.Contains(args.Exception.ToString())) {
-				shownExceptions.Add(args.Exception.ToString());
+			if (!shownExceptions.Contains(args.Exception)) {
+				shownExceptions.Add(args.Exception);
 				ShowException(args.Exception);
 				args.Handled = true;
 			} else {
@@ -105,7 +106,7 @@ namespace Common {
 		}
 
 		static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs args) {
-			shownExceptions.Add(args.Exception.ToString());
+			shownExceptions.Add(args.Exception);
 			ShowException(args.Exception);
 		}
 
@@ -114,7 +115,7 @@ namespace Common {
 		}
 
 		static void DisambiguateException(object excobj) {
-			shownExceptions.Add(excobj.ToString());
+			shownExceptions.Add(excobj);
 			if (excobj is Exception) {
 				ShowException(excobj as Exception);
 			} else if (excobj is Java.Lang.Exception) {
