@@ -66,14 +66,31 @@ namespace RPG
 			foreach (string extension in extensions) {
 				string tocheck = Path.Combine (contentPrefix + RootDirectory, Path.GetDirectoryName (assetName), Path.GetFileNameWithoutExtension (assetName) + extension);
 				if (FileTools.Content.FileExists (tocheck)) {
-					assetName = tocheck;
-					break;
+					T raw = ReadRawAsset<T> (tocheck);
+					MC.register (raw, tocheck);
+					return raw;
 				}
 			}
 
 			T p = ReadAsset<T> (assetName, IgnoreDisposableAsset);
 			MC.register (p, assetName);
 			return p;
+		}
+
+		/// <summary>
+		/// Reads a downloaded .png/.jpg, .wav or .ogg with MonoGame's own readers, since ReadAsset
+		/// reads only XNB.
+		/// </summary>
+		T ReadRawAsset<T> (string fileName)
+		{
+			if (typeof(T) == typeof(Song))
+				return (T)(object)Song.FromUri (fileName, new Uri (FileTools.Content.getWinPath (fileName)));
+			using (Stream stream = FileTools.Content.OpenStreamRead (fileName)) {
+				if (typeof(T) == typeof(SoundEffect))
+					return (T)(object)SoundEffect.FromStream (stream);
+				var device = ((IGraphicsDeviceService)ServiceProvider.GetService (typeof(IGraphicsDeviceService))).GraphicsDevice;
+				return (T)(object)Texture2D.FromStream (device, stream);
+			}
 		}
 
 		public T Load_Binary<T>(String folder, String assetName) where T : IBinarizable, new()
