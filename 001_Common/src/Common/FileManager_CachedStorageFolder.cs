@@ -92,7 +92,7 @@ namespace Common
 		private void refreshConnectedStreams(bool immediate_unmount) {
 			if (connectedStreams.Count > 0) {
 				connectedStreams.RemoveAll(x => {
-					return !x.IsAlive || !((Stream)x.reference.Target).CanRead;
+					return !x.IsAlive || !(((Stream)x.reference.Target).CanRead || ((Stream)x.reference.Target).CanWrite);
 				});
 			}
 			debug_counter = (debug_counter + 1) % 120;
