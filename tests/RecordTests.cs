@@ -256,8 +256,7 @@ namespace Tests
 			Constants.web_endpoints = new[] { "a.example", "b.example" };
 			Constants.current_endpoint_index = 1;
 			Constants.Lighting = true;
-			Constants.ToggleFeature(Features.MaxiTiles, false);
-			Constants.Lighting = true;
+			Constants.MaxiTiles = false;
 			Constants.Save();
 			Constants.web_endpoints = new string[0];
 			Constants.Lighting = false;
