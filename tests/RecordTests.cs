@@ -42,7 +42,8 @@ namespace Tests
 
 		internal static object Make(Type type, int depth)
 		{
-			counter++;
+			// each record counts from zero: an Enemy id above 999 is a marker in its format
+			counter = depth == 0 ? 1 : counter + 1;
 			if (type == typeof(int)) return counter;
 			if (type == typeof(long)) return (long)counter << 33;
 			if (type == typeof(short)) return (short)counter;
