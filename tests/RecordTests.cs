@@ -24,7 +24,7 @@ namespace Tests
 			return record;
 		}
 
-		static int counter;
+		internal static int counter;
 
 		/// <summary>Gives every public field a distinct value, so that a field read into the wrong place shows.</summary>
 		static object Fill(object record, int depth)
@@ -42,8 +42,7 @@ namespace Tests
 
 		internal static object Make(Type type, int depth)
 		{
-			// each record counts from zero: an Enemy id above 999 is a marker in its format
-			counter = depth == 0 ? 1 : counter + 1;
+			counter++;
 			if (type == typeof(int)) return counter;
 			if (type == typeof(long)) return (long)counter << 33;
 			if (type == typeof(short)) return (short)counter;
@@ -84,6 +83,8 @@ namespace Tests
 			{
 				try
 				{
+					// each record counts from zero: an Enemy id above 999 is a marker in its format
+					counter = 0;
 					var record = (IBinarizable)(Make(type, 0) ?? Fill(Activator.CreateInstance(type), 0));
 					var bytes = Write(record);
 					var back = (IBinarizable)Activator.CreateInstance(type);
@@ -123,6 +124,7 @@ namespace Tests
 			Assert.Null(clips[0]);
 			Assert.Equal(new[] { "a", "b" }, clips[1].modules);
 
+			RecordTests.counter = 0;
 			var enemy = (Enemy)RecordTests.Make(typeof(Enemy), 0);
 			enemy.name = "Slime";
 			var copy = enemy.binary_clone();
