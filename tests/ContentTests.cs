@@ -22,7 +22,7 @@ namespace Tests
 			UiThread.Run(() =>
 			{
 				ExceptionSupport.Activity = new Android.App.Activity();
-				Game = new RPGGame(null);
+				Game = new RPGGame("127.0.0.1:" + ServerFixture.FreePort());
 				Game.RunOneFrame();
 				UiThread.Keep(Game);
 			});
