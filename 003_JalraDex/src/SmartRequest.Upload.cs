@@ -21,7 +21,7 @@ namespace JalraDex
         string text;
         try
         {
-          using (var client = new System.Net.Http.HttpClient())
+          using (var client = new HttpClient())
           using (var form = new MultipartFormDataContent())
           {
             if (fields != null)

@@ -3,11 +3,7 @@ namespace Java.Lang
 {
 	public class Object { }
 
-	public sealed class Boolean : Object
-	{
-		public Boolean(bool value) { Value = value; }
-		public bool Value { get; private set; }
-	}
+	public sealed class Boolean : Object { }
 
 	/// <summary>A Java exception as Xamarin surfaces it: a .NET exception.</summary>
 	public class Exception : System.Exception

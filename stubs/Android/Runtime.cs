@@ -8,7 +8,6 @@ namespace Android.Runtime
 	public sealed class PreserveAttribute : Attribute
 	{
 		public bool AllMembers;
-		public bool Conditional;
 	}
 
 	public class RaiseThrowableEventArgs : EventArgs
