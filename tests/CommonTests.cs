@@ -39,6 +39,13 @@ namespace Tests
 			Assert.Equal("iso", Encoding.ASCII.GetString(fm.getBytes(folder + "/a.txt")));
 			Assert.Equal(new[] { "a.txt" }, fm.GetFiles(folder, "*.txt"));
 			Assert.Equal(3, fm.GetFileSize(folder + "/a.txt"));
+			fm.writeAllText(folder + "/sub/w.txt", new StringBuilder("w"));
+			Assert.Equal(new[] { "b.txt", "w.txt" }, fm.GetFiles(folder + "/sub", "*").OrderBy(s => s));
+			Assert.Equal(new[] { "sub" }, fm.GetSubfolders(folder, true));
+			new ZipManager_SharpZipLib(fm).packFolders(folder + ".zip", new List<string> { folder }, true);
+			new ZipManager_SharpZipLib(fm).getExtractedSize(folder + ".zip", out List<string> entries);
+			fm.DeleteFile(folder + ".zip");
+			Assert.Contains(folder + "/sub/w.txt", entries);
 			fm.RenameFile(folder + "/a.txt", folder + "/c.txt");
 			Assert.False(fm.FileExists(folder + "/a.txt"));
 			fm.DeleteDirectory(folder);
@@ -68,6 +75,14 @@ namespace Tests
 			int mounts = fm.mounts;
 			Assert.Equal(3, fm.GetFileSize("new.txt"));
 			Assert.Equal(mounts, fm.mounts);
+			// the caches answer by the caller's name: a rewrite drops the size, a delete both entries
+			using (var rewrite = fm.OpenStreamWrite("new.txt", FileMode.Create))
+				rewrite.Write(new byte[10]);
+			Assert.Equal(10, fm.GetFileSize("new.txt"));
+			File.SetLastWriteTime(Path.Combine(root, "new.txt"), new DateTime(2001, 1, 1));
+			Assert.NotEqual(2001, fm.GetLastWriteTime("new.txt").Year);
+			fm.DeleteFile("new.txt");
+			Assert.Throws<FileNotFoundException>(() => fm.GetFileSize("new.txt"));
 		}
 
 		[Fact]
@@ -140,11 +155,11 @@ namespace Tests
 			Assert.Equal("1+2\n", File.ReadAllText(fm.getWinPath("plain.txt")).Replace("\r", ""));
 			Assert.Empty(new Log(fm, "none.log").readDataFromFile());
 
-			var big = new Log(fm, "big.log", true, false, true) { buffer_size = 1 };
+			var big = new Log(fm, "logs/big.log", true, false, true) { buffer_size = 1 };
 			for (int i = 0; i < 10; i++)
 				big.log(new string('x', 60000));
-			Assert.True(fm.FileExists("big_old.log"));
-			Assert.True(fm.GetFileSize("big.log") < 524288);
+			Assert.True(fm.FileExists("logs/big_old.log"));
+			Assert.True(fm.GetFileSize("logs/big.log") < 524288);
 
 			var memory = new MemoryLog();
 			memory.log("kept in memory");

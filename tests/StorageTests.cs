@@ -21,6 +21,8 @@ namespace Tests
 		{
 			var fm = NewFolder(out string root);
 			Assert.True(fm.Empty());
+			fm.CreateDirectory("only");
+			Assert.False(fm.Empty());
 			fm.writeTextToFile("a.txt", "hello");
 			fm.writeTextToFile("b.sav", "save");
 			fm.writeTextToFile("sub/c.TXT", "nested");
@@ -120,11 +122,13 @@ namespace Tests
 			var fm = NewFolder(out string root);
 			fm.writeTextToFile("data/a.txt", "aaaa");
 			fm.writeTextToFile("data/sub/b.txt", "bb");
-			fm.writeTextToFile("data/sub/deep/c.txt", "c");
+			fm.writeTextToFile("data/sub/olddata/c.txt", "c");
 			var zip = new ZipManager_SharpZipLib(fm);
 			zip.packFolders("all.zip", new List<string> { "data" }, true);
 			Assert.Equal(7, zip.getExtractedSize("all.zip", out List<string> entries));
-			Assert.Equal(new[] { "data/a.txt", "data/sub/b.txt", "data/sub/deep/c.txt" }, entries.OrderBy(s => s).ToArray());
+			Assert.Equal(new[] { "data/a.txt", "data/sub/b.txt", "data/sub/olddata/c.txt" }, entries.OrderBy(s => s).ToArray());
+			using (var packed = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(root, "all.zip")))
+				Assert.True(Math.Abs((packed.GetEntry("data/a.txt").DateTime - File.GetLastWriteTime(Path.Combine(root, "data/a.txt"))).TotalSeconds) < 3);
 			zip.packFolders("flat.zip", new List<string> { "data" });
 			zip.getExtractedSize("flat.zip", out entries);
 			Assert.Equal(new[] { "data/a.txt" }, entries);
@@ -134,7 +138,7 @@ namespace Tests
 			var unzip = new ZipManager_SharpZipLib(target);
 			unzip.extractFile("all.zip", "copy", new List<string> { "b.txt" });
 			Assert.Equal(1, unzip.longOperationState);
-			Assert.Equal("c", File.ReadAllText(Path.Combine(targetRoot, "copy/sub/deep/c.txt")));
+			Assert.Equal("c", File.ReadAllText(Path.Combine(targetRoot, "copy/sub/olddata/c.txt")));
 			Assert.False(File.Exists(Path.Combine(targetRoot, "copy/sub/b.txt")));
 			unzip.extractFile("all.zip");
 			Assert.Equal("bb", File.ReadAllText(Path.Combine(targetRoot, "data/sub/b.txt")));

@@ -82,9 +82,8 @@ public class FileManager_IsolatedStorage : FileManager
 
     public override void writeAllText(string name, StringBuilder sb)
     {
-        // Forward slashes become backslashes before the file is created. CreateFile replaces an
-        // existing file, and disposing the writer flushes the text and closes s.
-        name = name.Replace('/', '\\');
+        // CreateFile replaces an existing file, and disposing the writer flushes the text and
+        // closes s.
         using (Stream s = CreateFile(name))
         {
             using (TextWriter tw = new StreamWriter(s))
@@ -97,9 +96,7 @@ public class FileManager_IsolatedStorage : FileManager
 
     public override string[] GetSubfolders(string name, bool recursive)
     {
-        string rooted_base = getWinPath(name);
-
-        return Directory.GetDirectories(rooted_base, "*").Select(s => s.Remove(0, rooted_base.Length).Trim('\\', '/')).ToArray();   
+        return storage_isolated.GetDirectoryNames(name + "/*");
     }
 
 

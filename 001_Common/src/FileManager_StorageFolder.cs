@@ -68,7 +68,7 @@ public class FileManager_StorageFolder : FileManager
     /// </summary>
     public override bool Empty()
     {
-        return GetDirs(".").Length == 0 && GetFiles().Length == 0;
+        return GetDirs("*").Length == 0 && GetFiles().Length == 0;
     }
 
     private void initialize()

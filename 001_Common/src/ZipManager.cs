@@ -133,7 +133,7 @@ public class ZipManager_SharpZipLib : ZipManager
                     string dirname = Path.GetDirectoryName(entryFileName);
                     string[] folders = dirname.Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    entryFileName = Path.Combine(dirname.Replace(folders[0], overrideRoot), Path.GetFileName(entryFileName));
+                    entryFileName = Path.Combine(overrideRoot + dirname.Substring(folders[0].Length), Path.GetFileName(entryFileName));
                 }
 
                 Stream zipStream = file.GetInputStream(zipEntry);
@@ -283,7 +283,7 @@ public class ZipManager_SharpZipLib : ZipManager
 
         foreach (string filename in fileManager.GetFiles(folder, "*.*"))
         {
-            AddFile(zipStream, folder + "\\" + filename);
+            AddFile(zipStream, folder + "/" + filename);
         }
 
         if (recursive)

@@ -42,7 +42,7 @@ namespace Common
 				cached_write_times[filename] = dto;
 			}
 
-			return base.GetLastWriteTime(filename);
+			return dto;
 		}
 
 		public override long GetFileSize(string filename) {
@@ -116,8 +116,8 @@ namespace Common
 			MountIfRequired(true);
 			base.writeAllText(fileName, sb);
 
-			string win_path = getWinPath(fileName);
-			cached_write_times[win_path] = timeNow;
+			cached_write_times[fileName] = timeNow;
+			cached_file_sizes.Remove(fileName);
 		}
 		#region stream management and access
 		void ConnectStream(Stream stream, string caller) {
@@ -147,7 +147,8 @@ namespace Common
 				s = File.Open(WinPath, FileMode.Create, FileAccess.Write);
 				ConnectStream(s, string.Format("OpenStreamWriteCreate {0}", relative_name));
 			}
-			cached_write_times[WinPath] = timeNow;
+			cached_write_times[relative_name] = timeNow;
+			cached_file_sizes.Remove(relative_name);
 			return s;
 		}
 
@@ -227,9 +228,8 @@ namespace Common
 		public override void DeleteFile(string target_filename) {
 			MountIfRequired(true);
 			base.DeleteFile(target_filename);
-			string win_path = getWinPath(target_filename);
-			if (cached_write_times.ContainsKey(win_path)) cached_write_times.Remove(win_path);
-			if (cached_file_sizes.ContainsKey(win_path)) cached_file_sizes.Remove(win_path);
+			if (cached_write_times.ContainsKey(target_filename)) cached_write_times.Remove(target_filename);
+			if (cached_file_sizes.ContainsKey(target_filename)) cached_file_sizes.Remove(target_filename);
 		}
 		public override void DeleteDirectory(string dirname) {
 			if (!DirectoryExists(dirname)) { return; }    // save resource mounting!
@@ -248,26 +248,23 @@ namespace Common
 
 		public override Stream CreateFile(string entryFileName) {
 			MountIfRequired(true);
-			string win_path = getWinPath(entryFileName);
-			cached_write_times[win_path] = timeNow;
 			return OpenStreamWrite(entryFileName);
 		}
 
 		public override void CopyFile(string source, string target) {
 			MountIfRequired(true);
 			base.CopyFile(source, target);
-			string win_path = getWinPath(target);
-			cached_write_times[win_path] = timeNow;
+			cached_write_times[target] = timeNow;
+			cached_file_sizes.Remove(target);
 		}
 
 		public override void RenameFile(string original_filename, string backup_name, bool overwrite) {
 			MountIfRequired(true);
 			base.RenameFile(original_filename, backup_name, overwrite);
-			string win_orig = getWinPath(original_filename);
-			string win_backup = getWinPath(backup_name);
-			if (cached_write_times.ContainsKey(win_orig)) cached_write_times.Remove(win_orig);
-			if (cached_file_sizes.ContainsKey(win_orig)) cached_file_sizes.Remove(win_orig);
-			cached_write_times[win_backup] = timeNow;
+			if (cached_write_times.ContainsKey(original_filename)) cached_write_times.Remove(original_filename);
+			if (cached_file_sizes.ContainsKey(original_filename)) cached_file_sizes.Remove(original_filename);
+			cached_write_times[backup_name] = timeNow;
+			cached_file_sizes.Remove(backup_name);
 		}
 		public override void RenameDirectory(string original_foldername, string backup_foldername) {
 			MountIfRequired(true);

@@ -100,7 +100,7 @@ namespace Common
 			if (file_manager.FileExists(file_name) && file_manager.GetFileSize(file_name) > max_log_size) {
 				var nome = Path.GetFileNameWithoutExtension(file_name);
 				var ext = Path.GetExtension(file_name);
-				file_manager.RenameFile(file_name, nome + "_old" + ext, true);
+				file_manager.RenameFile(file_name, Path.Combine(Path.GetDirectoryName(file_name), nome + "_old" + ext), true);
 			}
 		}
 		public void Close() {
