@@ -145,6 +145,7 @@ namespace Tests
 			Assert.Equal("Success", Call(done => WebServices.ResetPassword("ann", done)));
 			Assert.Equal("Success", Call(done => WebServices.Logout(done)));
 			Assert.StartsWith("Failure: not logged in", Call(done => WebServices.ListFriends(done)));
+			Assert.StartsWith("Success Dname:ann", Call(done => WebServices.Login("ann", "secret", done)));
 
 			WebServices.init("127.0.0.1:" + ServerFixture.FreePort());
 			Assert.NotEqual("Success", Call(done => WebServices.PingAsync(3000, done)));
@@ -156,9 +157,9 @@ namespace Tests
 		public void MailIsSentListedAndRemoved()
 		{
 			LoginAs("bea");
-			Assert.Equal("Success", Call(done => WebServices.SendMail("bea", "hello there", "gift", 3, done)));
+			Assert.Equal("Success", Call(done => WebServices.SendMail("bea", "Meet me & Carol at 8, bob+rpg@example.org", "50% off #sale", 3, done)));
 			var mail = WebConstants.level_1_split(Call(done => WebServices.TotalMessageListRequest(done, "0")));
-			Assert.Equal(new[] { "bea", "hello there", "gift", "3" }, mail.Skip(1).Take(4));
+			Assert.Equal(new[] { "bea", "Meet me & Carol at 8, bob+rpg@example.org", "50% off #sale", "3" }, mail.Skip(1).Take(4));
 			WebServices.RemoveMail(long.Parse(mail[0]));
 			Thread.Sleep(300);
 			Assert.Equal("", Call(done => WebServices.TotalMessageListRequest(done, "0")));
@@ -322,6 +323,20 @@ namespace Tests
 			Assert.Equal(new DateTime(), WebServices.UnixTimestampToDateTime(0));
 			Assert.Null(WebServices.UnixTimestampToDateTimeOf(-5));
 			Assert.Equal(1000000000, WebServices.DateTimeToUnixTimestamp(new DateTime(2001, 9, 9, 1, 46, 40, DateTimeKind.Utc)));
+			// the round trip outside UTC
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Europe/Rome");
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				Assert.Equal(TimeSpan.FromHours(1), TimeZoneInfo.Local.BaseUtcOffset);
+				Assert.Equal(1700000000, WebServices.DateTimeToUnixTimestamp(WebServices.UnixTimestampToDateTime(1700000000)));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
 			string joined = WebConstants.level_2_join(WebConstants.level_1_join("a", "b"), WebConstants.level_1_join(1, 2));
 			Assert.Equal("a|b||1|2", joined);
 			Assert.Equal(new[] { "a|b", "1|2" }, WebConstants.level_2_split(joined));

@@ -252,7 +252,8 @@ namespace JalraDex
 
     /// <summary>
     /// Joins the entries as key=value separated by '&amp;', so {a:1, b:x} gives 'a=1&amp;b=x'.
-    /// Values are inserted as String.Format renders them, and null or empty input gives "".
+    /// Values are rendered by String.Format and escaped, so 'a &amp; b' is sent as 'a%20%26%20b';
+    /// null or empty input gives "".
     /// </summary>
     private static string makeString(Dictionary<string, object> postdata)
     {
@@ -261,7 +262,7 @@ namespace JalraDex
       {
         foreach (var k in postdata.Keys)
         {
-          s += String.Format("{0}={1}&", k, postdata[k]);
+          s += String.Format("{0}={1}&", k, Uri.EscapeDataString(String.Format("{0}", postdata[k])));
         }
         // Removes the '&' that the loop leaves after the last pair.
         s = s.TrimEnd('&');

@@ -92,7 +92,7 @@ namespace JalraDex
         {
             if (utc_timestamp > 0)
             {
-                return epoch.AddSeconds(utc_timestamp).DateTime;
+                return epoch.AddSeconds(utc_timestamp).UtcDateTime;
             }
             else
                 return new DateTime();
@@ -221,6 +221,7 @@ namespace JalraDex
 
             PostParams p = new PostParams();
 
+            clear();
             SmartRequest.POST(targetURL, gs, p, onCompleted);
         }
 
