@@ -237,12 +237,26 @@ namespace Tests
 			for (int i = 0; i < 4; i++)
 				CoroutineManager.Update();
 			Assert.Equal(new[] { "start", "inner 1", "inner 2", "end" }, steps);
+			// a routine that ends on a plain step leaves the list
+			var plain = new Steps();
+			CoroutineManager.Add(plain);
+			for (int i = 0; i < 5; i++)
+				CoroutineManager.Update();
+			Assert.Equal(3, plain.moves);
 			Time.systemClock.Update();
 			var pause = CoroutineManager.Pause(0.05f);
 			Assert.True(pause.MoveNext());
 			System.Threading.Thread.Sleep(80);
 			Time.systemClock.Update();
 			Assert.False(pause.MoveNext());
+		}
+
+		class Steps : IEnumerator
+		{
+			public int moves;
+			public bool MoveNext() { return ++moves <= 2; }
+			public object Current { get { return null; } }
+			public void Reset() { }
 		}
 
 		static IEnumerator Routine(List<string> steps)
@@ -294,6 +308,7 @@ namespace Tests
 			new List<int> { 9 }.binary_write(bw);
 			bw.Write(1); bw.Write(-9L);
 			new List<bool> { true }.binary_write(bw);
+			bw.Write((byte)7);
 			ms.Position = 0;
 			var br = new BinaryReader(ms);
 			Assert.Equal(new Dictionary<int, string> { { 1, "one" }, { 2, null } }, br.ReadDictionaryInt32String());
@@ -310,6 +325,8 @@ namespace Tests
 			Assert.Equal(new List<long> { -9 }, br.ReadListInt64());
 			Assert.False(br.IsEOF());
 			Assert.Equal(new List<bool> { true }, br.ReadListBool());
+			Assert.False(br.IsEOF());
+			br.ReadByte();
 			Assert.True(br.IsEOF());
 
 			var color = new Microsoft.Xna.Framework.Color(1, 2, 3, 4);

@@ -100,6 +100,14 @@ namespace Tests
 			// dismissed, it is rethrown on the UI thread: already shown, it is left unhandled this time
 			Thread.Sleep(500);
 			Assert.Single(output.ToString().Split("[Exception thrown]").Skip(1));
+
+			// an unobserved faulted task: the innermost exception is shown, and only once
+			var unobserved = typeof(ExceptionSupport).GetMethod("TaskScheduler_UnobservedTaskException", BindingFlags.NonPublic | BindingFlags.Static);
+			_ = Task.Run(() => unobserved.Invoke(null, new object[] { null, new UnobservedTaskExceptionEventArgs(new AggregateException(new TimeoutException("unobserved task"))) }));
+			WaitForOutput("[Exception thrown] System.TimeoutException: unobserved task");
+			input.Answers.Add("OK");
+			Thread.Sleep(500);
+			Assert.Equal(2, output.ToString().Split("[Exception thrown]").Length - 1);
 		}
 
 		[Fact]

@@ -268,6 +268,11 @@ namespace Tests
 			Assert.Equal("b.example", Constants.current_endpoint);
 			Assert.True(Constants.Lighting);
 			Assert.False(Constants.MaxiTiles);
+			Constants.ToggleFeature(Features.Lighting, false);
+			Assert.False(Constants.Lighting);
+			Constants.Lighting = true;
+			Constants.Load();
+			Assert.False(Constants.Lighting);
 			Constants.current_endpoint_index = 5;
 			Assert.Equal("endpoint.example", Constants.current_endpoint);
 		}

@@ -8,7 +8,7 @@ public static class BinaryExtensions
 {
     public static bool IsEOF(this BinaryReader br)
     {
-        return !br.BaseStream.CanSeek || br.BaseStream.Position >= br.BaseStream.Length - 1;
+        return !br.BaseStream.CanSeek || br.BaseStream.Position >= br.BaseStream.Length;
     }
 
     /// <summary>

@@ -35,10 +35,10 @@ public static class CoroutineManager
                     routinesToRemove.Add(c);
                 }
             }
-            //else if the current coroutine is a regular coroutine execute it 
-            else
+            //else if the current coroutine is a regular coroutine execute it, and remove it once it has ended
+            else if (!c.MoveNext())
             {
-                c.MoveNext();
+                routinesToRemove.Add(c);
             }
         }
 

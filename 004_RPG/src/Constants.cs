@@ -114,7 +114,10 @@ namespace RPG
 			EnabledFeatures &= Features.All ^ feature;
 			
 			if (!saving)
+			{
+				update_constants();
 				Save();
+			}
 		}
 		static bool saving = false;
 		

@@ -45,6 +45,7 @@ namespace Common {
 					exc = exc.InnerException;
 					message += "\n" + exc;
 				}
+				shownExceptions.Add(exc);
 				MyDebug.WriteLine(message);
 
 				var popup = new Show_Dialog(Activity);
