@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Common;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -95,15 +96,32 @@ namespace Tests
 				Assert.Equal(2205, (int)(Cache.SE("Audio/SE/beep").Duration.TotalSeconds * 22050 + 0.5));
 				Assert.True(Cache.BGM("Audio/BGM/tone").Duration > TimeSpan.Zero);
 				Assert.Null(Cache.BGM("Audio/BGM/none"));
+				Download("Audio/SE/chime.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
+				Assert.Equal(0.5, Cache.SE("Audio/SE/chime").Duration.TotalSeconds, 2);
 
 				// XNB from the title container
 				var eve = Cache.Content.Load<Texture2D>("Graphics/eve");
 				Assert.Equal(new Color[] { Color.Transparent }, Pixels(eve));
+				// a downloaded XNB wins over the shipped one, unless local content is put first
+				var xnb = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "Graphics", "eve.xnb"));
+				File.WriteAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "Graphics", "shipped.xnb"), xnb);
+				xnb[xnb.Length - 4] = xnb[xnb.Length - 1] = 255;
+				using (var s = FileTools.Content.CreateFile("Content/Graphics/shipped.xnb"))
+					s.Write(xnb);
+				Assert.Equal(Color.Red, Pixels(Cache.Content.Load<Texture2D>("Graphics/shipped"))[0]);
+				Cache.PrioritizeLocalContent = true;
+				Assert.Equal(Color.Transparent, Pixels(Cache.Content.Load<Texture2D>("Graphics/shipped"))[0]);
+				Cache.PrioritizeLocalContent = false;
 				// a missing picture falls back to the missing texture, a missing battler to Scheletro_01
 				Assert.Same(Cache.TextureMissing, Cache.Picture("nothing"));
 				Assert.Contains("Graphics/Pictures/nothing", Cache.MissingFiles);
 				Download("Graphics/Battlers/Scheletro_01.png", Png());
 				Assert.Equal(pattern, Pixels(Cache.Battler("nobody", 0)));
+				// a character found only among the battlers, a missing face shown as the "Missing" one
+				Assert.Same(Cache.Battler("Scheletro_01", 0), Cache.Character("Scheletro_01", out bool fromBattlers));
+				Assert.True(fromBattlers);
+				Download("Graphics/Faces/Missing.png", Png());
+				Assert.Equal(pattern, Pixels(Cache.Face("nobody")));
 				Assert.Null(Cache.Font("nofont"));
 			});
 		}
@@ -168,8 +186,19 @@ namespace Tests
 
 				// released and stepped resources leave the cache
 				var slime = Cache.Battler("slime", 0);
+				Download("Graphics/Battlers/slime10.png", Png());
+				var slime10 = Cache.Battler("slime10", 0);
 				Cache.ReleaseFile("Graphics/Battlers", "slime");
 				Assert.True(slime.IsDisposed);
+				Assert.False(slime10.IsDisposed);
+
+				// a resumed game refills a downloaded texture from its file
+				foreach (var cached in new[] { Cache.Faces, Cache.Characters, Cache.Pictures, Cache.Systems, Cache.Animations, Cache.Battlers, Cache.Parallaxes, Cache.Fonts })
+					cached.Clear();
+				slime10 = Cache.Battler("slime10", 0);
+				slime10.SetData(new Color[4]);
+				Cache.OnGameResumed();
+				Assert.Equal(pattern, Pixels(slime10));
 				Cache.System("dot2");
 				Assert.True(Cache.Systems.ContainsKey("dot2_0"));
 				Cache.ClearSystem();
@@ -203,6 +232,10 @@ namespace Tests
 
 				new SE(new BinaryReader(new MemoryStream(Cue("Cursor")))).play();
 				Assert.True(Cache.SElist.ContainsKey("Cursor"));
+				Download("Audio/SE/bell.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
+				new SE(new BinaryReader(new MemoryStream(Cue("bell")))).play();
+				Assert.True(Cache.SElist.ContainsKey("bell"));
+				Assert.Equal(SoundState.Playing, Playing(sound, "SE").State);
 				sound.play_cursor();
 
 				var bgm = new BGM("song", 100, 100);
@@ -248,7 +281,20 @@ namespace Tests
 				fixture.Frames(10);
 				Assert.False(sound.BGMfading);
 				Assert.Equal(MediaState.Stopped, MediaPlayer.State);
+
+				// a BGS fade runs its factor from 1 to 0: volume 50 at half the fade time is calc_exp(0.5 * 0.5)
+				Download("Audio/BGS/wind.wav", Wav());
+				new BGS(new BinaryReader(new MemoryStream(Cue("wind")))) { volume = 50 }.play();
+				Assert.Equal((Math.Pow(2, -2.5) - 0.03) * 1.03, Playing(sound, "BGS").Volume, 3);
+				BGS.fade(32);
+				fixture.Frames(1);
+				Assert.Equal((Math.Pow(2, -3.75) - 0.03) * 1.03, Playing(sound, "BGS").Volume, 3);
 			});
+		}
+
+		static SoundEffectInstance Playing(SoundManager sound, string cue)
+		{
+			return (SoundEffectInstance)typeof(SoundManager).GetField(cue, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sound);
 		}
 
 		static byte[] Cue(string name)

@@ -125,7 +125,7 @@ namespace RPG
 		public static Texture2D Face(string filename)
 		{
 			Texture2D texture = LoadTextureResource("Faces", Faces, filename, 0);
-			if (texture == null)
+			if (texture == null || texture == TextureMissing)
 			{
 				texture = LoadTextureResource("Faces", Faces, "Missing", 0);
 			}
@@ -143,7 +143,7 @@ namespace RPG
 			if (filename == "Actor1Small") return ActorWorldGraphics;
 			
 			Texture2D texture = LoadTextureResource("Characters", Characters, filename, 0);
-			if (texture == null)
+			if (texture == null || texture == TextureMissing)
 			{
 				texture = LoadTextureResource("Battlers", Battlers, filename, 0);
 				if (texture != null) flag = true;
@@ -598,7 +598,7 @@ namespace RPG
             {
                 if (Dictionaries.TryGetValue(folder.ToLowerInvariant(), out d) && d.TryGetValue(filename + "_0", out k))
                 {
-                    foreach (string key in d.Keys.ToArray().Where(Key => Key.StartsWith(filename)))
+                    foreach (string key in d.Keys.ToArray().Where(Key => Key.StartsWith(filename + "_") && Key.LastIndexOf('_') == filename.Length))
                     {
                         k = d[key];
                         d.Remove(key);

@@ -52,6 +52,23 @@ namespace RPG
 		public override T Load<T> (string assetName)
 		{
 			MC.preRegister ();
+			string tocheck = RawAssetFile<T> (assetName);
+			if (tocheck != null) {
+				T raw = ReadRawAsset<T> (tocheck);
+				MC.register (raw, tocheck);
+				return raw;
+			}
+
+			T p = ReadAsset<T> (assetName, IgnoreDisposableAsset);
+			MC.register (p, assetName);
+			return p;
+		}
+
+		/// <summary>
+		/// The downloaded .ogg/.wav or .png/.jpg file that stands for the asset, or null.
+		/// </summary>
+		string RawAssetFile<T> (string assetName)
+		{
 			String[] extensions;
 
 			if (typeof(T) == typeof(Song) || typeof(T) == typeof(SoundEffect)) { // Song
@@ -65,21 +82,15 @@ namespace RPG
 
 			foreach (string extension in extensions) {
 				string tocheck = Path.Combine (contentPrefix + RootDirectory, Path.GetDirectoryName (assetName), Path.GetFileNameWithoutExtension (assetName) + extension);
-				if (FileTools.Content.FileExists (tocheck)) {
-					T raw = ReadRawAsset<T> (tocheck);
-					MC.register (raw, tocheck);
-					return raw;
-				}
+				if (FileTools.Content.FileExists (tocheck))
+					return tocheck;
 			}
-
-			T p = ReadAsset<T> (assetName, IgnoreDisposableAsset);
-			MC.register (p, assetName);
-			return p;
+			return null;
 		}
 
 		/// <summary>
 		/// Reads a downloaded .png/.jpg, .wav or .ogg with MonoGame's own readers, since ReadAsset
-		/// reads only XNB.
+		/// reads only XNB; an .ogg sound effect is decoded by NVorbis, as SoundEffect reads only WAV.
 		/// </summary>
 		T ReadRawAsset<T> (string fileName)
 		{
@@ -87,9 +98,24 @@ namespace RPG
 				return (T)(object)Song.FromUri (fileName, new Uri (FileTools.Content.getWinPath (fileName)));
 			using (Stream stream = FileTools.Content.OpenStreamRead (fileName)) {
 				if (typeof(T) == typeof(SoundEffect))
-					return (T)(object)SoundEffect.FromStream (stream);
+					return (T)(object)(fileName.EndsWith (".ogg") ? ReadOgg (stream) : SoundEffect.FromStream (stream));
 				var device = ((IGraphicsDeviceService)ServiceProvider.GetService (typeof(IGraphicsDeviceService))).GraphicsDevice;
 				return (T)(object)Texture2D.FromStream (device, stream);
+			}
+		}
+
+		static SoundEffect ReadOgg (Stream stream)
+		{
+			using (var vorbis = new NVorbis.VorbisReader (stream, false)) {
+				float[] samples = new float[vorbis.TotalSamples * vorbis.Channels];
+				int count = vorbis.ReadSamples (samples, 0, samples.Length);
+				byte[] pcm = new byte[count * 2];
+				for (int i = 0; i < count; i++) {
+					short sample = (short)(MathHelper.Clamp (samples[i], -1f, 1f) * short.MaxValue);
+					pcm[2 * i] = (byte)sample;
+					pcm[2 * i + 1] = (byte)(sample >> 8);
+				}
+				return new SoundEffect (pcm, vorbis.SampleRate, (AudioChannels)vorbis.Channels);
 			}
 		}
 
@@ -172,7 +198,7 @@ namespace RPG
 						pathToCheck = pathToCheck.Substring (RootDirectory.Length + 1);
 					System.IO.Stream stream = null;
 					{
-						stream = base.OpenStream (pathToCheck);
+						stream = base.OpenStream (Path.ChangeExtension (pathToCheck, null));
 					}
 					return stream;
 				} catch (Microsoft.Xna.Framework.Content.ContentLoadException) {
@@ -212,11 +238,20 @@ namespace RPG
 
 		/// <summary>
 		/// This was MODIFIED to make it accessible, and allow externals to provide their own
-		/// Asset instead of calling ReadAsset.
+		/// Asset instead of calling ReadAsset. A downloaded texture is refilled from its own file,
+		/// which MonoGame's ReloadAsset (XNB only) does not read.
 		/// </summary>
 		internal new void ReloadAsset<T> (string path, T asset)
 		{
-			base.ReloadAsset<T> (path, asset);
+			string raw = RawAssetFile<T> (path);
+			if (raw != null && asset is Texture2D texture) {
+				using (Texture2D read = ReadRawAsset<Texture2D> (raw)) {
+					Color[] pixels = new Color[read.Width * read.Height];
+					read.GetData (pixels);
+					texture.SetData (pixels);
+				}
+			} else
+				base.ReloadAsset<T> (path, asset);
 		}
 
 		internal Song LoadSong(string path)

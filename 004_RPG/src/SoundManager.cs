@@ -145,7 +145,7 @@ namespace RPG
 				if (BGS != null)
 				{
 					BGStime += 16;
-					float current_volume = MathHelper.Lerp(BGSvolume, 0,
+					float current_volume = MathHelper.Lerp(1, 0,
 						BGStime * 1f / BGSfadeoff);
 					{ this.bgs_fade_factor = this.round(current_volume, .05f); }
 					apply_bgs_volume_change();
