@@ -161,9 +161,13 @@ namespace Tests
 			Assert.True(fm.FileExists("logs/big_old.log"));
 			Assert.True(fm.GetFileSize("logs/big.log") < 524288);
 
-			var memory = new MemoryLog();
-			memory.log("kept in memory");
-			new NullLog().log("dropped");
+			// MemoryLog and NullLog reach no file: nothing is buffered for one, and Close has nothing to write
+			foreach (var quiet in new Log[] { new MemoryLog(), new NullLog() })
+			{
+				quiet.log("kept in memory");
+				quiet.Close();
+				Assert.Empty(quiet._buffer);
+			}
 		}
 
 		[Fact]
@@ -222,9 +226,10 @@ namespace Tests
 			Time.refresh_frames = 3;
 			Time.frames = 0;
 			Time.NetworkCompensation = 3600;
-			Time.Update();
-			Time.Update();
 			var before = Time.systemClock.Now;
+			Time.Update();
+			Time.Update();
+			Assert.Equal(before, Time.systemClock.Now);
 			Time.Update();
 			Assert.NotEqual(before, Time.systemClock.Now);
 			Assert.Equal(1, (Time.systemClock.Now - Time.networkClock.Now).TotalHours, 1);

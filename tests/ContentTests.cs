@@ -168,8 +168,10 @@ namespace Tests
 			UiThread.Run(() =>
 			{
 				Download("Graphics/Battlers/slime.png", Png());
+				// ModifyHue reads the packed colour as ARGB: red is (r, g, b) = (0, 0, 255), and at 120 degrees
+				// the third row of its matrix is (-0.696, 0.353, -0.454), so only 0.353 * 255 = 90 is kept, in g
 				var shifted = Pixels(Cache.Battler("slime", 120));
-				Assert.NotEqual(pattern[0], shifted[0]);
+				Assert.Equal(new Color(0, 90, 0, 255), shifted[0]);
 				Assert.Equal(pattern[3].A, shifted[3].A);
 				Assert.Equal(pattern, Pixels(Cache.Battler("slime", 0)));
 
@@ -230,13 +232,12 @@ namespace Tests
 				sound.MusicVolume_100 = 100;
 				sound.SoundVolume_100 = 100;
 
-				new SE(new BinaryReader(new MemoryStream(Cue("Cursor")))).play();
+				sound.play_cursor();
 				Assert.True(Cache.SElist.ContainsKey("Cursor"));
 				Download("Audio/SE/bell.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
 				new SE(new BinaryReader(new MemoryStream(Cue("bell")))).play();
 				Assert.True(Cache.SElist.ContainsKey("bell"));
 				Assert.Equal(SoundState.Playing, Playing(sound, "SE").State);
-				sound.play_cursor();
 
 				var bgm = new BGM("song", 100, 100);
 				bgm.play();

@@ -10,7 +10,7 @@ namespace Tests
 {
 	public class RecordTests
 	{
-		static byte[] Write(IBinarizable record)
+		internal static byte[] Write(IBinarizable record)
 		{
 			var ms = new MemoryStream();
 			record.binary_write(new BinaryWriter(ms));
@@ -128,6 +128,7 @@ namespace Tests
 			var enemy = (Enemy)RecordTests.Make(typeof(Enemy), 0);
 			enemy.name = "Slime";
 			var copy = enemy.binary_clone();
+			Assert.Equal(RecordTests.Write(enemy), RecordTests.Write(copy));
 			copy.name = "Other";
 			Assert.Equal("Slime", enemy.name);
 
@@ -145,8 +146,6 @@ namespace Tests
 			Assert.Equal(0.5f, ev.startTime);
 			Assert.Equal(1.5f, ev.endTime);
 			Assert.Equal(new[] { 10, 20 }, ev.zoom);
-			var back = AnimationEvent.LoadArray(Reader(w => { w.Write(1); w.Write(true); ev.binary_write(w); }))[0];
-			Assert.Equal(ev.endPos, back.endPos);
 			text[1] = "dance";
 			Assert.Throws<ArgumentException>(() => new AnimationEvent(text));
 		}

@@ -46,7 +46,9 @@ namespace Tests
 			server.Start();
 			try
 			{
-				RunGame("127.0.0.1:" + server.Port, () => WebServices.is_online_cached);
+				Cache.TextureMissing = null;
+				AudioFile.Sound = null;
+				RunGame("127.0.0.1:" + server.Port, () => { Preferences.instance.favored_language = 2; return WebServices.is_online_cached; });
 				Assert.True(WebServices.is_online_cached);
 				Assert.Equal("127.0.0.1:" + server.Port, Constants.current_endpoint);
 				Assert.Equal(saves, ((FileManager_StorageFolder)FileTools.Saves).BaseFolder);
@@ -63,10 +65,10 @@ namespace Tests
 				server.Stop();
 			}
 
-			// the second start finds the options of the first; a closed port leaves it offline
+			// the second start finds the option changed during the first; a closed port leaves it offline
 			Preferences.instance = null;
 			RunGame("127.0.0.1:" + ServerFixture.FreePort(), () => false);
-			Assert.True(Preferences.Load());
+			Assert.Equal(2, Preferences.instance.favored_language);
 			Assert.False(WebServices.is_online_cached);
 
 			// a start that never completes loading is counted as failed at the next one

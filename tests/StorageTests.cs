@@ -156,10 +156,11 @@ namespace Tests
 		public void ZipSkipsEntriesThatLeaveTheTargetFolder()
 		{
 			var fm = NewFolder(out string root);
+			string rooted = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
 			using (var s = fm.CreateFile("evil.zip"))
-			using (var z = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(s))
+			using (var z = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(s) { NameTransform = null })
 			{
-				foreach (var name in new[] { "../outside.txt", "/rooted.txt", "ok.txt" })
+				foreach (var name in new[] { "../outside.txt", rooted, "ok.txt" })
 				{
 					z.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(name));
 					z.Write(Encoding.ASCII.GetBytes("x"));
@@ -168,7 +169,7 @@ namespace Tests
 			new ZipManager_SharpZipLib(fm).extractFile("evil.zip");
 			Assert.True(fm.FileExists("ok.txt"));
 			Assert.False(File.Exists(Path.Combine(root, "../outside.txt")));
-			Assert.False(File.Exists("/rooted.txt"));
+			Assert.False(File.Exists(rooted));
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace JalraDex
   {
     /// <summary>
     /// Posts the file at path, read through fileManager, as multipart/form-data part paramName
-    /// with its file name and content type, together with the fields. The response text, or
+    /// with its file name and content type; its one caller sends no fields. The response text, or
     /// 'Exception : ...', goes to onCompleted.
     /// </summary>
     static void HttpUploadFile(FileManager fileManager, string url, string path, string paramName, string contentType, NameValueCollection fields, Action<string> onCompleted)
@@ -24,9 +24,6 @@ namespace JalraDex
           using (var client = new HttpClient())
           using (var form = new MultipartFormDataContent())
           {
-            if (fields != null)
-              foreach (string key in fields.Keys)
-                form.Add(new StringContent(fields[key]), key);
             var file = new ByteArrayContent(fileManager.getBytes(path));
             file.Headers.ContentType = MediaTypeHeaderValue.Parse(contentType);
             form.Add(file, paramName, Path.GetFileName(path));

@@ -48,8 +48,6 @@ namespace Android.Content
 
 	public class DialogClickEventArgs : EventArgs
 	{
-		public DialogClickEventArgs(int which) { Which = which; }
-		public int Which { get; private set; }
 	}
 }
 
@@ -110,7 +108,7 @@ namespace Android.App
 					if (answer.Length > 0 && string.Equals(buttons[i].Key, answer, StringComparison.OrdinalIgnoreCase))
 						clicked = i;
 				if (clicked < buttons.Count && buttons[clicked].Value != null)
-					buttons[clicked].Value(this, new DialogClickEventArgs(-1 - clicked));
+					buttons[clicked].Value(this, new DialogClickEventArgs());
 				return new AlertDialog();
 			}
 		}

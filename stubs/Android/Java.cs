@@ -8,8 +8,6 @@ namespace Java.Lang
 	/// <summary>A Java exception as Xamarin surfaces it: a .NET exception.</summary>
 	public class Exception : System.Exception
 	{
-		public Exception() { }
-		public Exception(string message) : base(message) { }
 	}
 }
 
