@@ -74,6 +74,12 @@ namespace Tests
 			return ms.ToArray();
 		}
 
+		/// <summary>The half second of tone that the tests keep in data/.</summary>
+		static byte[] Ogg()
+		{
+			return File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg"));
+		}
+
 		static Color[] Pixels(Texture2D t)
 		{
 			var c = new Color[t.Width * t.Height];
@@ -88,7 +94,7 @@ namespace Tests
 			{
 				Download("Graphics/System/dot.png", Png());
 				Download("Audio/SE/beep.wav", Wav());
-				Download("Audio/BGM/tone.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
+				Download("Audio/BGM/tone.ogg", Ogg());
 				var dot = Cache.System("dot");
 				Assert.Equal(new[] { 2, 2 }, new[] { dot.Width, dot.Height });
 				Assert.Equal(pattern, Pixels(dot));
@@ -96,7 +102,7 @@ namespace Tests
 				Assert.Equal(2205, (int)(Cache.SE("Audio/SE/beep").Duration.TotalSeconds * 22050 + 0.5));
 				Assert.True(Cache.BGM("Audio/BGM/tone").Duration > TimeSpan.Zero);
 				Assert.Null(Cache.BGM("Audio/BGM/none"));
-				Download("Audio/SE/chime.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
+				Download("Audio/SE/chime.ogg", Ogg());
 				Assert.Equal(0.5, Cache.SE("Audio/SE/chime").Duration.TotalSeconds, 2);
 
 				// XNB from the title container
@@ -226,15 +232,15 @@ namespace Tests
 			UiThread.Run(() =>
 			{
 				Download("Audio/SE/Cursor.wav", Wav());
-				Download("Audio/BGM/song.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
-				Download("Audio/ME/fanfare.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
+				Download("Audio/BGM/song.ogg", Ogg());
+				Download("Audio/ME/fanfare.ogg", Ogg());
 				var sound = AudioFile.Sound;
 				sound.MusicVolume_100 = 100;
 				sound.SoundVolume_100 = 100;
 
 				sound.play_cursor();
 				Assert.True(Cache.SElist.ContainsKey("Cursor"));
-				Download("Audio/SE/bell.ogg", File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "tone.ogg")));
+				Download("Audio/SE/bell.ogg", Ogg());
 				new SE(new BinaryReader(new MemoryStream(Cue("bell")))).play();
 				Assert.True(Cache.SElist.ContainsKey("bell"));
 				Assert.Equal(SoundState.Playing, Playing(sound, "SE").State);
