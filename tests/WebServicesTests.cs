@@ -66,6 +66,13 @@ namespace Tests
 			return answer.Task.Result;
 		}
 
+		/// <summary>After a call that takes no callback: checks again every 50 ms, for a few seconds, until its effect shows.</summary>
+		static void WaitUntil(Func<bool> effect)
+		{
+			for (int i = 0; i < 100 && !effect(); i++)
+				Thread.Sleep(50);
+		}
+
 		static void LoginAs(string user)
 		{
 			WebServices.clear();
@@ -160,7 +167,7 @@ namespace Tests
 			var mail = WebConstants.level_1_split(Call(done => WebServices.TotalMessageListRequest(done, "0")));
 			Assert.Equal(new[] { "bea", "Meet me & Carol at 8, bob+rpg@example.org", "50% off #sale", "3" }, mail.Skip(1).Take(4));
 			WebServices.RemoveMail(long.Parse(mail[0]));
-			Thread.Sleep(300);
+			WaitUntil(() => Call(done => WebServices.TotalMessageListRequest(done, "0")) == "");
 			Assert.Equal("", Call(done => WebServices.TotalMessageListRequest(done, "0")));
 		}
 
@@ -239,7 +246,7 @@ namespace Tests
 			Assert.True(Math.Abs(WebServices.DateTimeToUnixTimestamp(DateTime.UtcNow) - time) < 60);
 
 			WebServices.DeleteSaveBlob("jon", 1);
-			Thread.Sleep(300);
+			WaitUntil(() => Call(done => WebServices.GetLastSave(files, done)).StartsWith("Exception : "));
 			Assert.StartsWith("Exception : ", Call(done => WebServices.GetLastSave(files, done)));
 			WebServices.clear();
 			Azure.RESTHelper.token = "";
@@ -269,8 +276,7 @@ namespace Tests
 			Assert.Equal("Success", Call(done => WebServices.SendBlobCSV(files, "stats.csv", done)));
 			var dict = new LocalDictionary { { "kills", new[] { "3" } } };
 			WebServices.SendAnalitics(files, dict, 42);
-			for (int i = 0; i < 100 && files.FileExists("game_0000000042.bin"); i++)
-				Thread.Sleep(50);
+			WaitUntil(() => !files.FileExists("game_0000000042.bin"));
 			Assert.False(files.FileExists("game_0000000042.bin"));
 			var (found, game) = Call(done => WebServices.GetGameBlob(done, "game_0000000042.bin"));
 			Assert.Equal("Success", found);
@@ -290,7 +296,7 @@ namespace Tests
 			LoginAs("lea");
 			long before = WebServices.DateTimeToUnixTimestamp(DateTime.UtcNow) - 1;
 			WebServices.SendChatMessage("lobby", new string('x', 300));
-			Thread.Sleep(300);
+			WaitUntil(() => Call(done => WebServices.ReceiveChatMessages("lobby", before, done)) != "");
 			var message = WebConstants.level_1_split(Call(done => WebServices.ReceiveChatMessages("lobby", before, done)));
 			Assert.Equal("lea", message[1]);
 			Assert.Equal(255, message[2].Length);
