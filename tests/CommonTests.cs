@@ -35,17 +35,19 @@ namespace Tests
 			string folder = "t" + Guid.NewGuid().ToString("N");
 			fm.writeTextToFile(folder + "/a.txt", "iso");
 			fm.writeTextToFile(folder + "/sub/b.txt", "b");
+			fm.writeTextToFile(folder + "/sub/deep/d.txt", "d");
 			Assert.True(fm.FileExists(folder + "/a.txt"));
 			Assert.Equal("iso", Encoding.ASCII.GetString(fm.getBytes(folder + "/a.txt")));
 			Assert.Equal(new[] { "a.txt" }, fm.GetFiles(folder, "*.txt"));
 			Assert.Equal(3, fm.GetFileSize(folder + "/a.txt"));
 			fm.writeAllText(folder + "/sub/w.txt", new StringBuilder("w"));
 			Assert.Equal(new[] { "b.txt", "w.txt" }, fm.GetFiles(folder + "/sub", "*").OrderBy(s => s));
-			Assert.Equal(new[] { "sub" }, fm.GetSubfolders(folder, true));
+			Assert.Equal(new[] { "sub", "sub/deep" }, fm.GetSubfolders(folder, true).OrderBy(s => s));
 			new ZipManager_SharpZipLib(fm).packFolders(folder + ".zip", new List<string> { folder }, true);
 			new ZipManager_SharpZipLib(fm).getExtractedSize(folder + ".zip", out List<string> entries);
 			fm.DeleteFile(folder + ".zip");
 			Assert.Contains(folder + "/sub/w.txt", entries);
+			Assert.Contains(folder + "/sub/deep/d.txt", entries);
 			fm.RenameFile(folder + "/a.txt", folder + "/c.txt");
 			Assert.False(fm.FileExists(folder + "/a.txt"));
 			fm.DeleteDirectory(folder);
@@ -83,6 +85,11 @@ namespace Tests
 			Assert.NotEqual(2001, fm.GetLastWriteTime("new.txt").Year);
 			fm.DeleteFile("new.txt");
 			Assert.Throws<FileNotFoundException>(() => fm.GetFileSize("new.txt"));
+			// append mode adds to the end of what is there
+			foreach (var part in new[] { "ab", "cd" })
+				using (var append = fm.OpenStreamWrite("log.txt", FileMode.Append))
+					append.Write(Encoding.ASCII.GetBytes(part));
+			Assert.Equal("abcd", File.ReadAllText(Path.Combine(root, "log.txt")));
 		}
 
 		[Fact]
@@ -208,6 +215,18 @@ namespace Tests
 			Time.systemClock.Now = start.AddSeconds(1000);
 			scheduler.Update();
 			Assert.Equal(3, runs.Count);
+
+			// a requested task moves back in the order, so the one due next still runs on time
+			var ordered = new Scheduler(0);
+			ordered.Start();
+			runs.Clear();
+			Time.systemClock.Now = start;
+			ordered.Schedule(new ScheduledTask("first", () => runs.Add("first"), 10, 60));
+			ordered.Schedule(new ScheduledTask("second", () => runs.Add("second"), 20, 60));
+			ordered.Request("first");
+			Time.systemClock.Now = start.AddSeconds(30);
+			ordered.Update();
+			Assert.Equal(new[] { "first", "second" }, runs);
 			Time.systemClock.Update();
 		}
 
@@ -248,6 +267,14 @@ namespace Tests
 			for (int i = 0; i < 5; i++)
 				CoroutineManager.Update();
 			Assert.Equal(3, plain.moves);
+			// a routine may start another during Update, and a sub coroutine's own sub coroutine runs too
+			steps.Clear();
+			var started = new List<string>();
+			CoroutineManager.Add(Nested(steps, started));
+			for (int i = 0; i < 6; i++)
+				CoroutineManager.Update();
+			Assert.Equal(new[] { "start", "inner 1", "inner 2", "end", "done" }, steps);
+			Assert.Equal(new[] { "inner 1", "inner 2" }, started);
 			Time.systemClock.Update();
 			var pause = CoroutineManager.Pause(0.05f);
 			Assert.True(pause.MoveNext());
@@ -269,6 +296,13 @@ namespace Tests
 			steps.Add("start");
 			yield return Inner(steps);
 			steps.Add("end");
+		}
+
+		static IEnumerator Nested(List<string> steps, List<string> started)
+		{
+			CoroutineManager.Add(Inner(started));
+			yield return Routine(steps);
+			steps.Add("done");
 		}
 
 		static IEnumerator Inner(List<string> steps)

@@ -58,6 +58,11 @@ namespace Tests
 			Assert.Equal(Show_Dialog.MessageResult.NO, await first);
 			Assert.Contains("[Save?] Overwrite the save", output.ToString());
 			Assert.DoesNotContain("(NONE)", output.ToString());
+			// the back key cancels a cancelable dialog, and the next one is shown
+			input.Answers.Add("back");
+			Assert.Equal(Show_Dialog.MessageResult.CANCEL, await new Show_Dialog(ExceptionSupport.Activity).ShowDialog("Leave?", "Back pressed", true).WaitAsync(TimeSpan.FromSeconds(10)));
+			input.Answers.Add("");
+			Assert.Equal(Show_Dialog.MessageResult.OK, await new Show_Dialog(ExceptionSupport.Activity).ShowDialog("Next", "shown"));
 
 			input.Answers.Add("");
 			Assert.True(await ExceptionSupport.ShowMessage("Connection lost", "Network", true));

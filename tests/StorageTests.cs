@@ -55,6 +55,7 @@ namespace Tests
 			Assert.False(File.Exists(Path.Combine(root, "e.txt")));
 			fm.DeleteDirectory("sub");
 			Assert.False(Directory.Exists(Path.Combine(root, "sub")));
+			Assert.Contains("cannot open {0}", new SaveException(new Exception("cannot open {0}")).ToString());
 		}
 
 		[Fact]
@@ -112,6 +113,16 @@ namespace Tests
 			Assert.Equal("root", File.ReadAllText(Path.Combine(targetRoot, "a.txt")));
 			Assert.Empty(source.GetAllFiles());
 
+			// a file that cannot be moved stays, the others move, and the caller hears of it
+			source.writeTextToFile("x/f.txt", "new");
+			source.writeTextToFile("y.txt", "y");
+			target.writeTextToFile("x/f.txt", "old");
+			target.writeTextToFile("x_isobackup/f.txt", "older");
+			File.SetLastWriteTime(Path.Combine(targetRoot, "x/f.txt"), DateTime.Now.AddHours(-1));
+			Assert.ThrowsAny<IOException>(() => source.transferFilesTo(target));
+			Assert.Equal("y", File.ReadAllText(Path.Combine(targetRoot, "y.txt")));
+			Assert.True(source.FileExists("x/f.txt"));
+
 			target.DeleteAll();
 			Assert.True(target.Empty());
 		}
@@ -146,6 +157,11 @@ namespace Tests
 			zip.packFile("one.zip", "data/sub/b.txt");
 			zip.getExtractedSize("one.zip", out entries);
 			Assert.Equal(new[] { "b.txt" }, entries);
+			// an entry at the archive's root goes into the override folder; a file is packed by its absolute path
+			zip.extractFile("one.zip", "solo", null);
+			Assert.Equal("bb", File.ReadAllText(Path.Combine(root, "solo/b.txt")));
+			zip.packFolders("abs.zip", new List<string> { Path.Combine(root, "data/a.txt") }, false);
+			Assert.Equal(4, zip.getExtractedSize("abs.zip", out entries));
 
 			fm.writeTextToFile("broken.zip", "not a zip");
 			zip.extractFile("broken.zip");

@@ -96,6 +96,12 @@ namespace Tests
 			string url = "http://127.0.0.1:" + fixture.Server.Port + "/pingme.html";
 			Assert.Equal("Success", Call(done => SmartRequest.FILE_GET(files, url, new GetParams(), done, "down/ping.txt")));
 			Assert.Equal("Success", Encoding.ASCII.GetString(files.getBytes("down/ping.txt")));
+			// a request whose timeout was never set waits for its answer
+			var request = (HttpWebRequest)WebRequest.Create(url);
+			var info = new RequestInfo(request, 0);
+			info.BeginGetResponse(null, null);
+			info.wait();
+			request.EndGetResponse(info.asyncResult).Dispose();
 
 			// a closed port: the failure reaches the callback as text
 			string closed = "http://127.0.0.1:" + ServerFixture.FreePort() + "/pingme.html";
@@ -157,6 +163,9 @@ namespace Tests
 			Assert.NotEqual("Success", Call(done => WebServices.PingAsync(3000, done)));
 			Assert.False(WebServices.is_online_cached);
 			Assert.NotNull(WebServices.last_connection_error);
+			// a secure address keeps its scheme, which the plain-HTTP stand-in cannot answer
+			WebServices.init("https://127.0.0.1:" + fixture.Server.Port);
+			Assert.DoesNotContain("Success", Call(done => WebServices.Login("ann", "secret", done)));
 		}
 
 		[Fact]

@@ -22,14 +22,14 @@ public static class CoroutineManager
 
     public static void Update()
     {
-        foreach (var c in coroutines)
+        foreach (var c in coroutines.ToArray())
         {     
             //if the current coroutine has enumerated a sub coroutine
             IEnumerator subroutine = c.Current as IEnumerator;
             if (subroutine != null)
             {
                 //if the sub coroutine has finished executing move to the next coroutine
-                if (!subroutine.MoveNext() && !c.MoveNext())
+                if (!Step(subroutine) && !c.MoveNext())
                 {
                     //remove the main coroutine since it has been executed
                     routinesToRemove.Add(c);
@@ -44,6 +44,15 @@ public static class CoroutineManager
 
         //if any coroutines have finshed executing remove them from the list
         CleanUp();
+    }
+
+    /// <summary>
+    /// Moves the routine's innermost running sub coroutine on; the routine itself moves once that has ended.
+    /// </summary>
+    private static bool Step(IEnumerator routine)
+    {
+        IEnumerator subroutine = routine.Current as IEnumerator;
+        return (subroutine != null && Step(subroutine)) || routine.MoveNext();
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ public class SaveException : Exception
 
     public override string ToString()
     {
-        return string.Format("SaveError: {0}, BackupAvailable:{1}, BlocksRequired:{2}\n" + base.ToString(), error, is_backup_available, requiredBlocks);
+        return string.Format("SaveError: {0}, BackupAvailable:{1}, BlocksRequired:{2}\n", error, is_backup_available, requiredBlocks) + base.ToString();
     }
 }
 
@@ -172,6 +172,7 @@ public abstract class FileManager
     public void transferFilesTo(FileManager fm2, string filter = null)
     {
 		string[] files = GetAllFiles(filter);
+        Exception failure = null;
         if (fm2.FileExists("Options.rvdata") && FileExists("Options.rvdata") && (fm2.GetLastWriteTime("Options.rvdata") > DateTime.Now - TimeSpan.FromMinutes(5)))
         {
             fm2.DeleteFile("Options.rvdata");
@@ -203,10 +204,14 @@ public abstract class FileManager
                 }
                 DeleteFile(file);
 			}
-            catch (Exception)
+            catch (Exception e)
             {
+                // The other files are still moved; the first failure reaches the caller at the end.
+                failure = failure ?? e;
             }
         }
+        if (failure != null)
+            throw failure;
     }
 
     public byte[] getBytes(string path)
@@ -459,6 +464,8 @@ public abstract class FileManager
 		}
 		catch (Exception)
         {
+            // The caller must not take the storage for empty.
+            throw;
         }
     }
 

@@ -96,7 +96,13 @@ public class FileManager_IsolatedStorage : FileManager
 
     public override string[] GetSubfolders(string name, bool recursive)
     {
-        return storage_isolated.GetDirectoryNames(name + "/*");
+        if (!recursive)
+            return storage_isolated.GetDirectoryNames(name + "/*");
+        // Every depth, relative to name, as the storage folder lists them.
+        var dirs = new List<string>();
+        string prefix = name == "." || name == "" ? "" : name + "/";
+        DirectoryRecursiveActionDirs(name, d => dirs.Add(d.Substring(prefix.Length)));
+        return dirs.ToArray();
     }
 
 
@@ -180,7 +186,7 @@ public class FileManager_IsolatedStorage : FileManager
                 DirectoryRecursiveActionDirs(dir, par);
             else
                 DirectoryRecursiveActionDirs(dirname + "/" + dir, par);
-            par(dirname + "/" + dir);
+            par(dirname == "." || dirname == "" ? dir : dirname + "/" + dir);
         }
     }
 

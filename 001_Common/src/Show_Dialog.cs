@@ -36,6 +36,10 @@ using System.Threading.Tasks;
 			builder.SetTitle(Title);
 			builder.SetMessage(Message);
 			builder.SetCancelable(SetCancelable);
+			builder.SetOnCancelListener(new CancelListener(() =>{
+				dialog_showing = false;
+				tcs.SetResult(MessageResult.CANCEL);
+			}));
 			builder.SetPositiveButton(PositiveButton != MessageResult.NONE ? PositiveButton.ToString() : string.Empty,
      		(senderAlert, args) =>{
      			dialog_showing = false;
@@ -72,4 +76,14 @@ using System.Threading.Tasks;
 			NO,
 		}
 		static bool dialog_showing;
+
+		/// <summary>
+		/// Called when the user dismisses a cancelable dialog with the back key or a tap outside it.
+		/// </summary>
+		class CancelListener : Java.Lang.Object, IDialogInterfaceOnCancelListener
+		{
+			readonly Action cancelled;
+			public CancelListener(Action cancelled) { this.cancelled = cancelled; }
+			public void OnCancel(IDialogInterface dialog) { cancelled(); }
+		}
 	}

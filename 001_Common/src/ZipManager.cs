@@ -129,11 +129,12 @@ public class ZipManager_SharpZipLib : ZipManager
                 if (overrideRoot != null)
                 {
                     // The entry's first folder is replaced by overrideRoot, e.g.
-                    // "Saves/slot1/game.dat" with "Backup" is written as "Backup/slot1/game.dat".
+                    // "Saves/slot1/game.dat" with "Backup" is written as "Backup/slot1/game.dat", and
+                    // an entry at the root goes into "Backup".
                     string dirname = Path.GetDirectoryName(entryFileName);
                     string[] folders = dirname.Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    entryFileName = Path.Combine(overrideRoot + dirname.Substring(folders[0].Length), Path.GetFileName(entryFileName));
+                    entryFileName = Path.Combine(overrideRoot + dirname.Substring(folders.Length > 0 ? folders[0].Length : 0), Path.GetFileName(entryFileName));
                 }
 
                 Stream zipStream = file.GetInputStream(zipEntry);
@@ -268,7 +269,7 @@ public class ZipManager_SharpZipLib : ZipManager
         zipStream.UseZip64 = UseZip64.Off;
 
         zipStream.PutNextEntry(newEntry);
-        using (Stream streamReader = fileManager.OpenStreamRead((entryName)))
+        using (Stream streamReader = fileManager.OpenStreamRead((filename)))
         {
             streamReader.CopyTo(zipStream);
         }
@@ -288,9 +289,8 @@ public class ZipManager_SharpZipLib : ZipManager
 
         if (recursive)
         {
-            // Each folder returned by GetSubfolders is added without further recursion. The
-            // storage-folder manager's list already spans every depth, so each folder is visited
-            // once.
+            // Each folder returned by GetSubfolders is added without further recursion. The file
+            // managers' lists already span every depth, so each folder is visited once.
             IEnumerable<string> folders = fileManager.GetSubfolders(folder, recursive);
             foreach (string dir in folders)
             {

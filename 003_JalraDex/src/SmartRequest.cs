@@ -79,7 +79,7 @@ namespace JalraDex
     public static void PING(int timout_milliseconds, string api_name, Action<string> callback)
     {
       // A ping is a GET with no query string and a timeout chosen by the caller.
-      int request_id = progressive_request_id++;
+      int request_id = Interlocked.Increment(ref progressive_request_id) - 1;
       Exception ex = null;
 
       // The callback is registered before the request starts, so a response that arrives on
@@ -108,7 +108,7 @@ namespace JalraDex
     {
       // -1 means the caller gave no timeout, so defTimeout applies.
       if (timeout == -1) timeout = defTimeout;
-      int request_id = progressive_request_id++;
+      int request_id = Interlocked.Increment(ref progressive_request_id) - 1;
       string get_as_string = makeString(getdata);
       Exception ex = null;
 
@@ -119,9 +119,14 @@ namespace JalraDex
       }
       catch (Exception e)
       {
-        // With retrow_exception, the caller receives the original exception instead of the
+        // With retrow_exception, the callback is dropped and the caller receives the original exception instead of the
         // 'Exception : ...' message.
-        if (retrow_exception) throw;
+        if (retrow_exception)
+        {
+          registeredCallbacks.TryRemove(request_id, out _);
+          requestTimes.TryRemove(request_id, out _);
+          throw;
+        }
         ex = e;
       }
 
@@ -147,7 +152,7 @@ namespace JalraDex
     {
       // The query string and the body are both built by makeString, and AsyncPost sends the body
       // form-urlencoded.
-      int request_id = progressive_request_id++;
+      int request_id = Interlocked.Increment(ref progressive_request_id) - 1;
       string get_as_string = makeString(getdata);
       string postdata_string = makeString(postdata);
       Exception ex = null;
@@ -200,7 +205,7 @@ namespace JalraDex
     public static void FILE_GET(FileManager fileManager, string api_name, GetParams getdata, Action<string> callback, string target_file_name)
     {
       string get_as_string = makeString(getdata);
-      int request_id = progressive_request_id++;
+      int request_id = Interlocked.Increment(ref progressive_request_id) - 1;
       Exception ex = null;
 
       Register_Callback(request_id, callback);
@@ -333,9 +338,8 @@ namespace JalraDex
       RequestInfo info = (RequestInfo)ar.AsyncState;
       try
       {
-        var stream = info.request.EndGetRequestStream(ar);
-        stream.Write(info.requestBuffer, 0, info.requestBuffer.Length);
-        stream.Close();
+        using (var stream = info.request.EndGetRequestStream(ar))
+          stream.Write(info.requestBuffer, 0, info.requestBuffer.Length);
       }
       catch (Exception ex)
       {

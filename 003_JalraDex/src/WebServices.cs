@@ -39,11 +39,12 @@ namespace JalraDex
 
         public static void init(string apiurl)
         {
+            var scheme = apiurl.StartsWith(@"https://") ? "https" : "http";
             apiurl = apiurl.Replace(@"https://", "").Replace(@"http://", "").Replace(@"www.", "");
-            var urlstr = string.Format("http://{0}", apiurl);
+            var urlstr = string.Format("{0}://{1}", scheme, apiurl);
             url = new Uri(urlstr);
             Azure.RESTHelper.apiUrl = urlstr;
-            SmartRequest.Initialize(apiurl);
+            SmartRequest.Initialize(urlstr);
 
             initialized = true;
             clear();
@@ -624,8 +625,7 @@ namespace JalraDex
                     {
                         DateTimeOffset d = DateTimeOffset.MaxValue;
                         s = s.Replace("Success-", "");
-                        DateTimeOffset.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d);
-                        if (d < fileManager.GetLastWriteTime(local))
+                        if (DateTimeOffset.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) && d < fileManager.GetLastWriteTime(local))
                         {
                             onCompleted(@"Success");
                             return;

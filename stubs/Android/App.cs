@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Android.App, Android.Content and Android.OS types: only the members
 // the project calls. The dialog is shown on the console: it prints its title, message and buttons,
 // then clicks the button whose label is read from standard input (the positive one on an empty
-// line or at the end of input).
+// line or at the end of input). "back" cancels a cancelable dialog, as the back key does.
 using System;
 using System.Collections.Generic;
 
@@ -49,6 +49,15 @@ namespace Android.Content
 	public class DialogClickEventArgs : EventArgs
 	{
 	}
+
+	public interface IDialogInterface
+	{
+	}
+
+	public interface IDialogInterfaceOnCancelListener
+	{
+		void OnCancel(IDialogInterface dialog);
+	}
 }
 
 namespace Android.App
@@ -71,11 +80,13 @@ namespace Android.App
 		}
 	}
 
-	public class AlertDialog
+	public class AlertDialog : IDialogInterface
 	{
 		public class Builder
 		{
 			string title, message;
+			bool cancelable;
+			IDialogInterfaceOnCancelListener cancelListener;
 			readonly List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>> buttons = new List<KeyValuePair<string, EventHandler<DialogClickEventArgs>>>();
 
 			public Builder(Context context) { }
@@ -83,7 +94,8 @@ namespace Android.App
 			public Builder SetIconAttribute(int attrId) { return this; }
 			public Builder SetTitle(string title) { this.title = title; return this; }
 			public Builder SetMessage(string message) { this.message = message; return this; }
-			public Builder SetCancelable(bool cancelable) { return this; }
+			public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
+			public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { cancelListener = listener; return this; }
 			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return AddButton(0, text, handler); }
 			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return AddButton(1, text, handler); }
 			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { return AddButton(2, text, handler); }
@@ -103,13 +115,20 @@ namespace Android.App
 					if (!string.IsNullOrEmpty(b.Key))
 						Console.WriteLine("  (" + b.Key + ")");
 				var answer = (Console.In.ReadLine() ?? "").Trim();
+				var dialog = new AlertDialog();
+				if (cancelable && answer == "back")
+				{
+					if (cancelListener != null)
+						cancelListener.OnCancel(dialog);
+					return dialog;
+				}
 				int clicked = 0;
 				for (int i = 0; i < buttons.Count; i++)
 					if (answer.Length > 0 && string.Equals(buttons[i].Key, answer, StringComparison.OrdinalIgnoreCase))
 						clicked = i;
 				if (clicked < buttons.Count && buttons[clicked].Value != null)
 					buttons[clicked].Value(this, new DialogClickEventArgs());
-				return new AlertDialog();
+				return dialog;
 			}
 		}
 	}

@@ -141,7 +141,7 @@ namespace Common
 				CreateDirectory(dirname);
 			}
 			if (mode == FileMode.Append) {
-				s = File.Open(WinPath, FileMode.OpenOrCreate, FileAccess.Write);
+				s = File.Open(WinPath, FileMode.Append, FileAccess.Write);
 				ConnectStream(s, "OpenStreamWriteAppend");
 			} else {
 				s = File.Open(WinPath, FileMode.Create, FileAccess.Write);

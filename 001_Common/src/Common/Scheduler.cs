@@ -125,6 +125,7 @@ namespace Common
 			var task = tasks.FirstOrDefault(t => { return t.name == operationName; });
 			if (task != null) {
 				task.Execute();
+				Sort();
 			}
 		}
 	}

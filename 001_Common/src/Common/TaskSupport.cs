@@ -80,7 +80,7 @@ namespace Common
         public WaitHandle registerTimeoutWait(IAsyncResult asyncResult)
         {
             waitHandle = asyncResult.AsyncWaitHandle;
-            ThreadPool.RegisterWaitForSingleObject(waitHandle, TimeoutCallback, this, timeout, true);
+            ThreadPool.RegisterWaitForSingleObject(waitHandle, TimeoutCallback, this, timeout > 0 ? timeout : Timeout.Infinite, true);
             return waitHandle;
         }
         // if the request has timed out, there is nothing to do but abort it
