@@ -174,15 +174,18 @@ namespace Tests
 			UiThread.Run(() =>
 			{
 				Download("Graphics/Battlers/slime.png", Png());
-				// ModifyHue reads the packed colour as ARGB: red is (r, g, b) = (0, 0, 255), and at 120 degrees
-				// the third row of its matrix is (-0.696, 0.353, -0.454), so only 0.353 * 255 = 90 is kept, in g
+				// at 120 degrees the first column of ModifyHue's matrix is (0.004, 0.196, 1.001): red becomes (1, 49, 255)
 				var shifted = Pixels(Cache.Battler("slime", 120));
-				Assert.Equal(new Color(0, 90, 0, 255), shifted[0]);
+				Assert.Equal(new Color(1, 49, 255, 255), shifted[0]);
 				Assert.Equal(pattern[3].A, shifted[3].A);
 				Assert.Equal(pattern, Pixels(Cache.Battler("slime", 0)));
 
 				var flash = Pixels(Cache.Flash(Cache.Battler("slime", 0)));
 				Assert.Equal(new[] { Color.White, Color.White, Color.White, Color.Transparent }, flash);
+				// the HSV path wraps a hue pushed below 0: red at -120 degrees is blue
+				var target = new RenderTarget2D(Cache.Device, 2, 2);
+				ImageTools.ModifyHue_Cpu(-120, Cache.Battler("slime", 0), ref target);
+				Assert.Equal(Color.Blue, Pixels(target)[0]);
 
 				var big = TextureFactory.MakeTexture(Cache.Device, 8, 8, "test");
 				big.SetData(Enumerable.Repeat(Color.Orange, 64).ToArray());
@@ -213,10 +216,19 @@ namespace Tests
 				Cache.ClearSystem();
 				Assert.False(Cache.Systems.ContainsKey("dot2_0"));
 				Cache.Picture("p");
+				var hued = Cache.Battler("slime10", 60);
+				var flashed = Cache.Flash(slime10);
 				Cache.Step();
 				Assert.True(Cache.Pictures.ContainsKey("p_0"));
 				Cache.Step();
 				Assert.False(Cache.Pictures.ContainsKey("p_0"));
+				// the textures the cache made itself are disposed as they leave it
+				Assert.True(hued.IsDisposed && flashed.IsDisposed);
+				Assert.False(slime10.IsDisposed);
+				// a resource kept from disposal is collected without ending the process
+				Unkept();
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
 
 				// MC disposes queued textures one per update
 				MC.Dispose(big, false);
@@ -296,7 +308,23 @@ namespace Tests
 				BGS.fade(32);
 				fixture.Frames(1);
 				Assert.Equal((Math.Pow(2, -3.75) - 0.03) * 1.03, Playing(sound, "BGS").Volume, 3);
+				// at volume 0 the fade ends too
+				new BGS(new BinaryReader(new MemoryStream(Cue("wind")))) { volume = 0 }.play();
+				BGS.fade(32);
+				fixture.Frames(3);
+				Assert.Null(Playing(sound, "BGS"));
+
+				// clearing the memory empties every cache, fonts included, before the content is unloaded
+				Cache.Font("nofont");
+				Cache.MEMCLR();
+				Assert.Empty(Cache.SElist);
+				Assert.Empty(Cache.Fonts);
 			});
+		}
+
+		static void Unkept()
+		{
+			new Resource("kept", "Pictures", null) { Disposable = false };
 		}
 
 		static SoundEffectInstance Playing(SoundManager sound, string cue)

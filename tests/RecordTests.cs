@@ -100,6 +100,18 @@ namespace Tests
 			}
 			Assert.Equal("", failures);
 		}
+
+		[Fact]
+		public void RecordsFromTheParameterlessConstructorAreWritten()
+		{
+			foreach (var record in new IBinarizable[] { new TallaLor.RPG.System(), new Animation(), new Enemy(), new Perk(), new Skill() })
+			{
+				var bytes = Write(record);
+				var back = (IBinarizable)Activator.CreateInstance(record.GetType());
+				back.binary_read(new BinaryReader(new MemoryStream(bytes)));
+				Assert.Equal(bytes, Write(back));
+			}
+		}
 	}
 }
 
@@ -146,8 +158,39 @@ namespace Tests
 			Assert.Equal(0.5f, ev.startTime);
 			Assert.Equal(1.5f, ev.endTime);
 			Assert.Equal(new[] { 10, 20 }, ev.zoom);
+			// a copy keeps its key; rows read '.' as the decimal point and a Dist writes it, whatever the culture
+			Assert.Equal(RecordTests.Write(ev), RecordTests.Write(new AnimationEvent(ev)));
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("it-IT");
+			try
+			{
+				Assert.Equal(1.5f, new AnimationEvent(text).damageMultiplier);
+				Assert.Equal("1.5-4.5", new Dist(3, 1.5f).ToString());
+				Assert.Equal(2.5f, Dist.Parse(new Dist(2.5f, 0).ToString()).value);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
 			text[1] = "dance";
 			Assert.Throws<ArgumentException>(() => new AnimationEvent(text));
+
+			// a normal draw whose first uniform number is 0 stays finite
+			var random = Dist.rangen;
+			Dist.rangen = new ZeroRandom();
+			try
+			{
+				Assert.Equal(5f, new Dist(5, 1, Dist.DistributionType.normal).generate());
+			}
+			finally
+			{
+				Dist.rangen = random;
+			}
+		}
+
+		class ZeroRandom : Random
+		{
+			public override double NextDouble() { return 0; }
 		}
 
 		[Fact]
@@ -159,6 +202,17 @@ namespace Tests
 			var read = new EventCommand(Reader(command.binary_write));
 			read.DigestParameters();
 			Assert.Equal(command.parameters, read.parameters);
+			// every kind that DigestParameters gives back is turned back, a move route with its own commands
+			var tone = new MyTone(10, 20, 30, 40);
+			var moveRoute = new MoveRoute { list = new[] { new MoveCommand { code = 2, parameters = new object[] { 4, "up" } } } };
+			command.parameters = new object[] { true, new SE(), new BGM("song", 90, 100), new BGS("rain", 70, 100), new ME(), new MyColor(), tone, moveRoute };
+			command.ReverseDigest();
+			read = new EventCommand(Reader(command.binary_write));
+			read.DigestParameters();
+			Assert.Equal(new[] { typeof(bool), typeof(SE), typeof(BGM), typeof(BGS), typeof(ME), typeof(MyColor), typeof(MyTone), typeof(MoveRoute) }, read.parameters.Select(p => p.GetType()));
+			Assert.Equal(tone, read.parameters[6]);
+			Assert.True(new HashSet<MyTone> { tone }.Contains(new MyTone(10, 20, 30, 40)));
+			Assert.Equal(new object[] { 4, "up" }, ((MoveRoute)read.parameters[7]).list[0].parameters);
 			command.parameters = new object[] { 1.5 };
 			Assert.Throws<NotSupportedException>(() => command.ReverseDigest());
 
@@ -170,6 +224,15 @@ namespace Tests
 			var readRoute = new MoveRoute(Reader(route.binary_write));
 			readRoute.DigestParameters();
 			Assert.Equal(new object[] { "walk", 3 }, readRoute.list[0].parameters);
+
+			// a map read from a stream and written back keeps its events
+			var ev = new Event { id = 4 };
+			ev.ReverseDigest();
+			var map = new Map(3, 2) { bgm = new BGM("", 100, 100), bgs = new BGS("", 100, 100) };
+			map.events.Add(4, ev);
+			var again = new Map(Reader(new Map(Reader(map.binary_write)).binary_write));
+			again.DigestParameters();
+			Assert.Equal(new[] { 4 }, again.events.Keys);
 		}
 
 		[Fact]
@@ -199,6 +262,9 @@ namespace Tests
 			Assert.Equal(new[] { EventType.Shake, EventType.Move, EventType.Shake }, animation.events.Select(e => e.type));
 			Assert.NotSame(move, animation.events[1]);
 			Assert.Equal(new[] { 3, 5 }, animation.parameters);
+			Assert.Equal(new[] { 3, 5 }, Animations.Parse("Outer(3,5)").parameters);
+			var at = new Microsoft.Xna.Framework.Vector3(3, 4, 0);
+			Assert.Equal(new[] { at, at }, new[] { Animations.NewAnimation(0, 1, RelativeTo.Target, at, 0, 2).startPos, Animations.NewAnimation(0, 1, RelativeTo.Target, at, 0).startPos });
 			Assert.Null(Animations.Parse("Inner").parameters);
 			Assert.Throws<KeyNotFoundException>(() => Animations.Parse("Nothing"));
 			Animations.init(new AnimationEvent[0], new[] { new BattleClip(new[] { "Broken", "missing" }) });
@@ -247,6 +313,13 @@ namespace Tests
 			Assert.False(Preferences.is_ignore_message("old"));
 			Assert.False(Preferences.instance.broadcast_message_ignore.ContainsKey("old"));
 			Preferences.instance.restore_key_controls();
+			Assert.Equal(AccountPreferences.DefaultKKeys, Preferences.instance.KKeys);
+
+			// a file cut off before the account is not taken as loaded: the defaults come back
+			string options = FileTools.Saves.getWinPath("Options.rvdata");
+			File.WriteAllBytes(options, File.ReadAllBytes(options).Take(20).ToArray());
+			Preferences.instance = null;
+			Assert.False(Preferences.Load());
 			Assert.Equal(AccountPreferences.DefaultKKeys, Preferences.instance.KKeys);
 		}
 

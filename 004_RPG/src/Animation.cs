@@ -24,9 +24,9 @@ namespace RPG {
         /// equal.
         /// </summary>
         public int frame_max = 1;
-        public Frame[] frames = new Frame[1];
+        public Frame[] frames = new Frame[] { new Frame() };
 
-        public Timing[] timings;
+        public Timing[] timings = new Timing[0];
 
         public Animation()
         {
@@ -55,8 +55,7 @@ namespace RPG {
             for (int i = 0; i < n; i++)
                 frames[i] = new Frame(br);
 
-            // A count of zero leaves an empty array, so after loading timings is never null even
-            // though the default constructor leaves it unset.
+            // A count of zero leaves an empty array, so after loading timings is never null.
             n = br.ReadInt32();
             timings = new Timing[n];
             for (int i = 0; i < n; i++)

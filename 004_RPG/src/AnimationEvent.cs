@@ -84,6 +84,7 @@ namespace RPG
         /// </summary>
         public AnimationEvent(AnimationEvent eve)
         {
+            this.keyname = eve.keyname;
             this.name = eve.name;
             this.startTime = eve.startTime;
             this.endTime = eve.endTime;
@@ -144,14 +145,14 @@ namespace RPG
         }
 
         /// <summary>
-        /// Returns NaN for null or unparseable text. float.TryParse follows the current culture, so
-        /// the decimal separator depends on the device setting.
+        /// Returns NaN for null or unparseable text. The invariant culture is used, so the decimal
+        /// separator is '.' whatever the device setting.
         /// </summary>
         private float floatParseOrNaN(string v)
         {
             float result = 0f;
 
-            if (!float.TryParse(v, out result))
+            if (!float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result))
                 result = float.NaN;
             return result;
         }
@@ -168,7 +169,7 @@ namespace RPG
             // write the names
             bw.Write(keyname);
             // BinaryWriter throws on a null string, so keyname and name must be set before
-            // writing; only the text-token constructor and binary_read assign keyname.
+            // writing; only the text-token and copy constructors and binary_read assign keyname.
             bw.Write(name);
             // write the types values are (MOVE,DAMAGE)
             bw.Write((int)type);

@@ -76,10 +76,10 @@ namespace RPG {
 			
 			AnimatiOne animation = new AnimatiOne(GetList(battleClip));
 
-			// Splits group 1 on ';' and parses each piece, so "3;5" gives {3, 5}. Without a
-			// suffix, parameters stays null.
+			// Splits group 1 on ';' or ',' and parses each piece, so "3;5" and "3,5" give {3, 5}.
+			// Without a suffix, parameters stays null.
 			if (match != null && match.Groups.Count > 1 && match.Groups[1].Value.Length > 0)
-				animation.parameters = match.Groups[1].Value.Split(';').Select(s => int.Parse(s)).ToArray();
+				animation.parameters = match.Groups[1].Value.Split(';', ',').Select(s => int.Parse(s)).ToArray();
 
 			return animation;
 		}
@@ -244,10 +244,10 @@ namespace RPG {
 		/// 0. The next overload passes -1 as animationIndex.
 		/// </summary>
 		public static AnimationEvent NewAnimation(float start, float duration, RelativeTo startPosRelativeTo, Vector3 startPos, float startRot, int animationIndex) {
-			return new AnimationEvent("Animation " + progN, start, start + duration, EventType.Animation, startPosRelativeTo, startPosRelativeTo, Vector3.Zero, Vector3.Zero, startRot, 0, animationIndex, 0, 1, new int[] { 100, 100 });
+			return new AnimationEvent("Animation " + progN, start, start + duration, EventType.Animation, startPosRelativeTo, startPosRelativeTo, startPos, Vector3.Zero, startRot, 0, animationIndex, 0, 1, new int[] { 100, 100 });
 		}
 		public static AnimationEvent NewAnimation(float start, float duration, RelativeTo startPosRelativeTo, Vector3 startPos, float startRot) {
-			return new AnimationEvent("Animation " + progN, start, start + duration, EventType.Animation, startPosRelativeTo, startPosRelativeTo, Vector3.Zero, Vector3.Zero, startRot, 0, -1, 0, 1, new int[] { 100, 100 });
+			return new AnimationEvent("Animation " + progN, start, start + duration, EventType.Animation, startPosRelativeTo, startPosRelativeTo, startPos, Vector3.Zero, startRot, 0, -1, 0, 1, new int[] { 100, 100 });
 		}
 
 		/// <summary>

@@ -421,6 +421,9 @@ namespace RPG
 		        if (resource.Counter > scenes_after_release)
                 {
 			        d.Remove(key);
+			        // Hue-shifted and flash textures are made here, not by the content manager.
+			        if (resource.hue != 0 || d == flashTextures)
+				        resource.Dispose();
 		        }
             }
         }
@@ -653,17 +656,19 @@ namespace RPG
 
         public static void MEMCLR()
         {
-            ClearResourceDictionary(Faces);
-            ClearResourceDictionary(Characters);
-            ClearResourceDictionary(Systems);
-            ClearResourceDictionary(Pictures);
-            ClearResourceDictionary(Animations);
-            ClearResourceDictionary(Battlers);
-            ClearResourceDictionary(Parallaxes);
-            ClearResourceDictionary(SElist);
-            ClearResourceDictionary(BGMlist);
-            ClearResourceDictionary(BGSlist);
-            ClearResourceDictionary(MElist);
+            // Unload disposes every loaded asset, so no entry may stay behind.
+            Faces.Clear();
+            Characters.Clear();
+            Systems.Clear();
+            Pictures.Clear();
+            Animations.Clear();
+            Battlers.Clear();
+            Parallaxes.Clear();
+            SElist.Clear();
+            BGMlist.Clear();
+            BGSlist.Clear();
+            MElist.Clear();
+            Fonts.Clear();
             Content.Unload();
         }
 

@@ -122,6 +122,7 @@ public class AccountPreferences: IBinarizable
 			bw.Flush();
 	}
 	public void binary_read(global::System.IO.BinaryReader br){
+		Boolean account_read = false;
 		try {
 			Int32 i;
 			fullscreen = br.ReadBoolean();
@@ -161,6 +162,7 @@ public class AccountPreferences: IBinarizable
 					this.resX = br.ReadInt32();
 					this.resY = br.ReadInt32();
 					this.account = new AccountData(br);
+					account_read = true;
 				
 				this.prompt_register_request = br.ReadBoolean();
 				this.last_daily_register_request = new global::System.DateTime(br.ReadInt64());
@@ -174,6 +176,9 @@ public class AccountPreferences: IBinarizable
 			
 			}
 			catch{
+				// A file that ends after the account predates the later fields; one cut off
+				// earlier is not loaded.
+				if (!account_read) throw;
 				if (_user_id == null) _user_id = global::System.Guid.NewGuid().ToString();
 			}
 	}

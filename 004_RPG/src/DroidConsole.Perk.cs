@@ -15,7 +15,7 @@ public class Perk: BaseItem, IBinarizable {
 	public Int32 rp_cost;
 
 
-	public Perk.PerkEffect[] effects;
+	public Perk.PerkEffect[] effects = new Perk.PerkEffect[0];
 
 	public Perk() { }
 	public Perk(global::System.IO.BinaryReader br) { binary_read(br); }

@@ -35,15 +35,14 @@ namespace RPG
         public bool has_critical = false;
         public Table element_ranks = new Table(1);
         /// <summary>
-        /// Has no initializer, so it stays null on a freshly constructed Enemy until binary_read
-        /// assigns it.
+        /// Empty on a freshly constructed Enemy until binary_read assigns it.
         /// </summary>
-        public int[] state_resists;
+        public int[] state_resists = new int[0];
         /// <summary>
-        /// new Action[1] holds a single null slot, so a default Enemy needs its actions filled
-        /// before binary_write, which calls binary_write on every slot.
+        /// A default Enemy holds one default action, since binary_write calls binary_write on every
+        /// slot.
         /// </summary>
-        public Action[] actions = new Action[1];
+        public Action[] actions = new Action[] { new Action() };
         public string note = "";
         public int weapon = -1;
         public bool hiddenHp;

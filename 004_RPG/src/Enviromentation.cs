@@ -60,7 +60,7 @@ namespace RPG
                     // Box-Muller transform: two uniform draws become one standard normal draw,
                     // which is scaled by delta and shifted by value. So value 5, delta 1 gives
                     // results centred on 5 with standard deviation 1.
-                    double u1 = rangen.NextDouble();
+                    double u1 = 1.0 - rangen.NextDouble();
                     double u2 = rangen.NextDouble();
                     double randStdNormal = Math.Sqrt(-2.0 * Math.Log(u1)) *
                                    Math.Sin(2.0 * Math.PI * u2);
@@ -138,11 +138,11 @@ namespace RPG
         {
             // Reverses Parse. A zero spread prints just the value, a normal Dist prints "5+-1",
             // and a rectangular one prints its two ends, so value 4, delta 2 gives "2-6".
-            if (this.delta == 0.0f) return this.value.ToString();
+            if (this.delta == 0.0f) return this.value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             switch (type)
             {
-                case DistributionType.normal: return String.Format("{0}+-{1}", value, delta);
-                default: return String.Format("{0}-{1}", value - delta, value + delta);
+                case DistributionType.normal: return String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}+-{1}", value, delta);
+                default: return String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}-{1}", value - delta, value + delta);
             }
         }
         /// <summary>

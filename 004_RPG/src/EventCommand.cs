@@ -303,6 +303,34 @@ namespace RPG
 				} else if (obj is string[]) {
 					arrays.Add ((string[])obj);
 					types [i] = (int)T.arrays;
+				} else if (obj is bool) {
+					bools.Add ((bool)obj);
+					types [i] = (int)T.bools;
+				} else if (obj is SE) {
+					sEs.Add ((SE)obj);
+					types [i] = (int)T.sEs;
+				} else if (obj is BGM) {
+					bGMs.Add ((BGM)obj);
+					types [i] = (int)T.bGMs;
+				} else if (obj is MoveCommand) {
+					moveCommands.Add ((MoveCommand)obj);
+					types [i] = (int)T.moveCommands;
+				} else if (obj is MoveRoute) {
+					((MoveRoute)obj).ReverseDigest ();
+					moveRoutes.Add ((MoveRoute)obj);
+					types [i] = (int)T.moveRoutes;
+				} else if (obj is ME) {
+					mEs.Add ((ME)obj);
+					types [i] = (int)T.mEs;
+				} else if (obj is BGS) {
+					bGSs.Add ((BGS)obj);
+					types [i] = (int)T.bGSs;
+				} else if (obj is MyColor) {
+					colors.Add ((MyColor)obj);
+					types [i] = (int)T.colors;
+				} else if (obj is MyTone) {
+					tones.Add ((MyTone)obj);
+					types [i] = (int)T.tones;
 				} else {
 					throw new NotSupportedException("Unsupported parameter type");
 				}
@@ -468,7 +496,7 @@ namespace RPG
 		}
 		public void ReverseDigest()
 		{
-			types = new int[0];
+			types = new int[parameters.Length];
 			ints = new List<int>() ;
 			int64s = new List<long>() ;
 			strings = new List<string>() ;
@@ -477,6 +505,38 @@ namespace RPG
 			bGMs = new List<BGM>() ;
 			moveCommands = new List<MoveCommand>() ;
 			moveRoutes = new List<MoveRoute>() ;
+			int i = 0;
+			foreach (var obj in parameters) {
+				if (obj is int) {
+					ints.Add ((int)obj);
+					types [i] = (int)T.ints;
+				} else if (obj is long) {
+					int64s.Add ((long)obj);
+					types [i] = (int)T.int64s;
+				} else if (obj is string) {
+					strings.Add ((string)obj);
+					types [i] = (int)T.strings;
+				} else if (obj is bool) {
+					bools.Add ((bool)obj);
+					types [i] = (int)T.bools;
+				} else if (obj is SE) {
+					sEs.Add ((SE)obj);
+					types [i] = (int)T.sEs;
+				} else if (obj is BGM) {
+					bGMs.Add ((BGM)obj);
+					types [i] = (int)T.bGMs;
+				} else if (obj is MoveCommand) {
+					moveCommands.Add ((MoveCommand)obj);
+					types [i] = (int)T.moveCommands;
+				} else if (obj is MoveRoute) {
+					((MoveRoute)obj).ReverseDigest ();
+					moveRoutes.Add ((MoveRoute)obj);
+					types [i] = (int)T.moveRoutes;
+				} else {
+					throw new NotSupportedException("Unsupported parameter type");
+				}
+				i++;
+			}
 		}
 	}
 	[Serializable]

@@ -30,11 +30,14 @@ namespace RPG
 			if (!isModifyHueSupported)
 				return immagine;
 
+			RenderTarget2D output = null;
 			try{
-				RenderTarget2D output = new RenderTarget2D (Cache.Device, immagine.Width, immagine.Height, false, SurfaceFormat.Color, DepthFormat.None, 1, RenderTargetUsage.PreserveContents);
+				output = new RenderTarget2D (Cache.Device, immagine.Width, immagine.Height, false, SurfaceFormat.Color, DepthFormat.None, 1, RenderTargetUsage.PreserveContents);
 				ModifyHue_Cpu2 (delta, immagine, ref output);
 				return output;
 			}catch{
+				if (output != null)
+					output.Dispose ();
 				isTextureGetDataSupported = false;
 				return immagine;
 			}
@@ -106,7 +109,7 @@ namespace RPG
 
 		static float[] HSVtoRGB(vec3 HSV)
 		{
-			int   i = (int)Math.Floor(HSV.X / 60f) % 6;
+			int   i = ((int)Math.Floor(HSV.X / 60f) % 6 + 6) % 6;
 			float f = (HSV.X / 60f) - (float)Math.Floor(HSV.X / 60f);
 			
 			float p = HSV.Z * (1 - HSV.Y);
@@ -234,13 +237,14 @@ namespace RPG
 			float a = (byte)(packed_color >> 24) / 255f;
 			if (a < 0.5f)
 				return 0;
-			byte r = (byte)(packed_color >> 16);
+			// Color packs red in the low byte and blue in the third.
+			byte r = (byte)(packed_color >> 0);
 			byte g = (byte)(packed_color >> 8);
-			byte b = (byte)(packed_color >> 0);
+			byte b = (byte)(packed_color >> 16);
 
-			packed_color =  clamp(a11 * r + a21 * g + a31 * b) << 16
+			packed_color =  clamp(a11 * r + a21 * g + a31 * b)
 						  | clamp(a12 * r + a22 * g + a32 * b) << 8
-						  | clamp(a13 * r + a23 * g + a33 * b)
+						  | clamp(a13 * r + a23 * g + a33 * b) << 16
 						  | clamp(a * 0xff) << 24;
 			return packed_color;
 		}

@@ -37,12 +37,11 @@ namespace RPG
         public bool absorb_damage = false;
         public bool ignore_defense = false;
         /// <summary>
-        /// element_set and the two state sets have no initializer. binary_write reads their Length,
-        /// so they must be assigned, by binary_read or by hand, before a write.
+        /// element_set and the two state sets start empty, since binary_write reads their Length.
         /// </summary>
-        public int[] element_set;
-        public int[] plus_state_set;
-        public int[] minus_state_set;
+        public int[] element_set = new int[0];
+        public int[] plus_state_set = new int[0];
+        public int[] minus_state_set = new int[0];
 
         //Trigger
         public int stun = 0;

@@ -160,6 +160,9 @@ namespace RPG
 			bw.Write (parallax_sy);
 			bw.Write (parallax_show);
 			Table.binary_write(bw);
+			// Events read from a stream reach the dictionary only once digested.
+			if (eventValues != null && eventValues.Length > 0)
+				DigestParameters ();
 			eventKeys = events.Keys.ToArray ();
 			bw.Write (eventKeys.Length);
 			for(int i=0; i < eventKeys.Length; i++)

@@ -40,7 +40,7 @@ namespace RPG
 		~MyContentManager ()
 		{
 			if (!disposed)
-				Dispose (true);
+				Dispose (false);
 		}
 
 		protected override void Dispose (bool disposing)

@@ -74,7 +74,7 @@ namespace RPG
 
 		public override int GetHashCode ()
 		{
-			return base.GetHashCode ();
+			return HashCode.Combine (red, green, blue, gray);
 		}
 		public Microsoft.Xna.Framework.Vector4 ToVector4()
 		{

@@ -25,7 +25,7 @@ namespace RPG
 
 		~Resource ()
 		{
-			if (!isDisposed)
+			if (!isDisposed && Disposable)
 				Dispose();
 		}
 

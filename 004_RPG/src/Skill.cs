@@ -21,11 +21,11 @@ namespace RPG
         /// </summary>
         public int slot = 0;
         public int skill_test;
-        public int[] trigger;
-        public string tagtest;
-        public string[] tags;
-        public string animation_aperture;
-        public string animation_effect;
+        public int[] trigger = new int[0];
+        public string tagtest = "";
+        public string[] tags = new string[0];
+        public string animation_aperture = "";
+        public string animation_effect = "";
         public int ranged_bullet_icon = 0;
         public Enemy.Action auto_cast = null;
 
@@ -117,7 +117,7 @@ namespace RPG
             bw.Write((int)SpecialEffect);
             bw.Write(effect_icons.Length);
             foreach (int i in effect_icons) bw.Write(i);
-            // tags must be non-null here because its Length is written.
+            // tags starts empty, since its Length is written here.
             bw.Write(tags.Length);
             foreach (string t in tags) bw.Write(t);
             if(auto_cast!=null) {

@@ -149,7 +149,7 @@ namespace RPG
 						BGStime * 1f / BGSfadeoff);
 					{ this.bgs_fade_factor = this.round(current_volume, .05f); }
 					apply_bgs_volume_change();
-					if (BGS.Volume <= 0f)
+					if (this.bgs_fade_factor <= 0f)
 					{
 						BGS.Stop();
 						BGSfading = false;

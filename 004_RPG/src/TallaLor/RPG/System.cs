@@ -29,9 +29,9 @@ namespace TallaLor.RPG {
         /// serialized array with one sized from the stream.
         /// </summary>
         public int[] party_members = new int[]{1};
-        public string[] elements = new string[]{null, ""};
-        public string[] switches = new string[]{null, ""};
-        public string[] variables = new string[]{null, ""};
+        public string[] elements = new string[]{"", ""};
+        public string[] switches = new string[]{"", ""};
+        public string[] variables = new string[]{"", ""};
         public Vehicle boat = new Vehicle();
         public Vehicle ship = new Vehicle();
         public Vehicle airship = new Vehicle();
@@ -45,7 +45,7 @@ namespace TallaLor.RPG {
         public global::RPG.ME gameover_me = new global::RPG.ME();
         /// <summary>
         /// Loading replaces this with an array sized by a count from the stream, so the 20 applies
-        /// only to records built by the parameterless constructor.
+        /// only to records built by the parameterless constructor, which fills each slot with a silent cue.
         /// </summary>
         public global::RPG.AudioFile[] sounds = new global::RPG.AudioFile[20];
 
@@ -66,7 +66,10 @@ namespace TallaLor.RPG {
 
         public int edit_map_id = 1;
 
-        public System() { }
+        public System() {
+            for (int i = 0; i < sounds.Length; i++)
+                sounds[i] = new global::RPG.AudioFile();
+        }
 
         public System(BinaryReader br) {
             binary_read(br);
