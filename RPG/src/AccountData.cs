@@ -1,12 +1,4 @@
 using System;
-using CsvHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Object = Java.Lang.Object;
-using Str = System.String;
 
 namespace RPG{
 public class AccountData: IBinarizable
@@ -20,9 +12,9 @@ public class AccountData: IBinarizable
 
 	public Boolean isPlaying = false;
 
-	public Str username;
-	public Str password;
-	public Str displayname;
+	public string username;
+	public string password;
+	public string displayname;
 
 	public Int32 game_id;
 
@@ -33,8 +25,8 @@ public class AccountData: IBinarizable
 			return "Empty";
 
 		string n;
-		if(Str.IsNullOrEmpty(username))
-			n = Str.Format("Guest_{0}",account_number);
+		if(string.IsNullOrEmpty(username))
+			n = string.Format("Guest_{0}",account_number);
 		else
 			n = username;
 

@@ -1,13 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CsvHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Object = Java.Lang.Object;
-using Str = System.String;
 
 namespace RPG{
 public class AccountPreferences: IBinarizable
@@ -15,7 +8,7 @@ public class AccountPreferences: IBinarizable
 	public Boolean check_online_messages = true;
 	public Boolean stretch = true;
 	public Int32 favored_language = 0;
-	public Str _user_id = default;
+	public string _user_id = default;
 	public Int32 resolution = 0;
 	public Int32 resX = 768;
 	public Int32 resY = 480;
@@ -32,20 +25,20 @@ public class AccountPreferences: IBinarizable
 
 	public Boolean showChangeLog = true;
 
-	public SDictionary<Str,System.DateTime> broadcast_message_ignore;
+	public SDictionary<string,System.DateTime> broadcast_message_ignore;
 
 	public Boolean _isMuted;
 	public Boolean fullscreen = false;
 	public Single inputScale = 1.0f;
-	public Dictionary<Str,Keys> KKeys;
-	public static Dictionary<Str,Keys> DefaultKKeys;
-	public Dictionary<Str,Buttons> Btns;
-	public static Dictionary<Str,Buttons> DefaultBtns;
+	public Dictionary<string,Keys> KKeys;
+	public static Dictionary<string,Keys> DefaultKKeys;
+	public Dictionary<string,Buttons> Btns;
+	public static Dictionary<string,Buttons> DefaultBtns;
 	
 	public AccountData account;
 
 	static AccountPreferences() {
-		DefaultKKeys = new Dictionary<Str,Keys>();
+		DefaultKKeys = new Dictionary<string,Keys>();
 		DefaultKKeys.Add("LEFT", Keys.Left);
 		DefaultKKeys.Add("RIGHT", Keys.Right);
 		DefaultKKeys.Add("UP", Keys.Up);
@@ -60,7 +53,7 @@ public class AccountPreferences: IBinarizable
 		DefaultKKeys.Add("PAGELEFT", Keys.PageUp);
 		DefaultKKeys.Add("PAGERIGHT", Keys.PageDown);
 
-		DefaultBtns = new Dictionary<Str,Buttons>();
+		DefaultBtns = new Dictionary<string,Buttons>();
 		DefaultBtns.Add("LEFT", Buttons.DPadLeft);
 		DefaultBtns.Add("RIGHT", Buttons.DPadRight);
 		DefaultBtns.Add("UP", Buttons.DPadUp);
@@ -87,17 +80,17 @@ public class AccountPreferences: IBinarizable
 			bw.Write(favored_language);
 			bw.Write(CutWidth);
 			bw.Write(_isMuted);
-			foreach(Str key in KKeys.Keys)
+			foreach(string key in KKeys.Keys)
 				bw.Write((Int32)KKeys[key]);
 
-			foreach(Str key in Btns.Keys)
+			foreach(string key in Btns.Keys)
 				bw.Write((Int32)Btns[key]);
 
 
-			if(broadcast_message_ignore == null) broadcast_message_ignore = new SDictionary<Str,global::System.DateTime>();
+			if(broadcast_message_ignore == null) broadcast_message_ignore = new SDictionary<string,global::System.DateTime>();
 
 			bw.Write(((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore).Keys.Count);
-			foreach(Str key in ((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore).Keys){
+			foreach(string key in ((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore).Keys){
 				bw.Write(key);
 				bw.Write(((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore)[key].ToBinary());
 			}
@@ -131,24 +124,24 @@ public class AccountPreferences: IBinarizable
 			favored_language = br.ReadInt32();
 			CutWidth = br.ReadBoolean();
 			_isMuted = br.ReadBoolean();
-			KKeys = new Dictionary<Str,Keys>();
-			foreach(Str key in DefaultKKeys.Keys) {
+			KKeys = new Dictionary<string,Keys>();
+			foreach(string key in DefaultKKeys.Keys) {
 				Keys k = (Keys)br.ReadInt32();
 				KKeys[key] = k == default(Keys) ? DefaultKKeys[key] : k;
 			}
 
-			Btns = new Dictionary<Str,Buttons>();
-			foreach(Str key in DefaultBtns.Keys) {
+			Btns = new Dictionary<string,Buttons>();
+			foreach(string key in DefaultBtns.Keys) {
 				Int32 k = br.ReadInt32();
 				Btns[key] = k != 0 ? (Buttons)k : DefaultBtns[key];
 			}
 
-			broadcast_message_ignore = new SDictionary<Str,global::System.DateTime>();
+			broadcast_message_ignore = new SDictionary<string,global::System.DateTime>();
 
 				Int32 count = br.ReadInt32();
 				for (i = 0; i<count; i++)
 				{
-					Str skey = br.ReadString();
+					string skey = br.ReadString();
 					global::System.DateTime val = global::System.DateTime.FromBinary (br.ReadInt64());
 						((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore)[skey] = val;
 				}
@@ -197,26 +190,26 @@ public class AccountPreferences: IBinarizable
 	}
 	public void restore_key_controls() {
 		KKeys = new Dictionary<String,Keys>();
-		foreach(Str key in DefaultKKeys.Keys) {
+		foreach(string key in DefaultKKeys.Keys) {
 			KKeys[key] = DefaultKKeys[key];
 		}
 	}
 	public void set_new_key_controls(Dictionary<String, Keys> temp_commands) {
 		KKeys = new Dictionary<String,Keys>();
-		foreach(Str key in temp_commands.Keys) {
+		foreach(string key in temp_commands.Keys) {
 			KKeys[key] = temp_commands[key];
 		}
 	}
 
 	public void restore_btn_controls() {
 		Btns = new Dictionary<String, Buttons>();
-		foreach(Str key in DefaultBtns.Keys) {
+		foreach(string key in DefaultBtns.Keys) {
 			Btns[key] = DefaultBtns[key];
 		}
 	}
 	public void set_new_btn_controls(Dictionary<String, Buttons> temp_commands) {
 		Btns = new Dictionary<String,Buttons>();
-		foreach(Str key in temp_commands.Keys) {
+		foreach(string key in temp_commands.Keys) {
 			Btns[key] = temp_commands[key];
 		}
 

@@ -1,41 +1,31 @@
 using System;
-using CsvHelper;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using System.Xml.Linq;
-using System.Xml.Serialization;
-using Object = Java.Lang.Object;
-using Boolean = Java.Lang.Boolean;
-using Str = System.String;
 
 namespace RPG {
 	public class BattleGraphics: IBinarizable {
-		public Str name;
+		public string name;
 		public Point PointerPosition = Point.Zero;
 		public Point FacePosition = new Point(15,12);
 		public Point ShadowCenter = new Point(-2,-5);
 		public Vector2 ShadowScale = new Vector2(1f,1f);
 
 		public BattleGraphics(){}
-		public BattleGraphics(Str[] data) {
+		public BattleGraphics(string[] data) {
 			name = data[0];
 			if(data[1] != "") {
-				Str[] xy = data[1].Split(';');
+				string[] xy = data[1].Split(';');
 				PointerPosition = new Point(Int32.Parse(xy[0]), Int32.Parse(xy[1]));
 			}
 			if(data[2] != "") {
-				Str[] xy = data[2].Split(';');
+				string[] xy = data[2].Split(';');
 				FacePosition = new Point(Int32.Parse(xy[0]), Int32.Parse(xy[1]));
 			}
 			if(data[3] != "") {
-				Str[] xy = data[3].Split(';');
+				string[] xy = data[3].Split(';');
 				ShadowCenter = new Point(Int32.Parse(xy[0]), Int32.Parse(xy[1]));
 			}
 			if(data[4] != "") {
-				Str[] x_y = data[4].Split(';');
+				string[] x_y = data[4].Split(';');
 				ShadowScale = new Vector2(Single.Parse(x_y[0], System.Globalization.CultureInfo.InvariantCulture), Single.Parse(x_y[1], System.Globalization.CultureInfo.InvariantCulture));
 			}
 

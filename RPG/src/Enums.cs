@@ -1,14 +1,4 @@
 using System;
-using CsvHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using System.Xml.Serialization;
-using Object = Java.Lang.Object;
-using Boolean = Java.Lang.Boolean;
-using Str = System.String;
 
 namespace RPG{
 public enum AnimationType: Int32 {

@@ -1,13 +1,4 @@
 using System;
-using CsvHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Object = Java.Lang.Object;
-using Boolean = Java.Lang.Boolean;
-using Str = System.String;
 
 namespace RPG{
 public class Perk: BaseItem, IBinarizable {

@@ -1,15 +1,4 @@
 using System;
-using CsvHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using System.Linq;
-using System.Xml.Serialization;
-using Object = Java.Lang.Object;
-using Boolean = Java.Lang.Boolean;
-using Str = System.String;
 
 namespace RPG {
 	public class Secret:IBinarizable
@@ -44,8 +33,8 @@ namespace RPG {
 				condition_id = condition.switch1_id;
 			}
 		}
-		public Secret(Str line) {
-			Str[] data = line.Split(',');
+		public Secret(string line) {
+			string[] data = line.Split(',');
 
 			Int32.TryParse(data[0], out mapid);
 			Int32.TryParse(data[1], out evid);
@@ -57,9 +46,9 @@ namespace RPG {
 			Int32.TryParse(data[6], out condition_id);
 		}
 
-		public override Str ToString() {
+		public override string ToString() {
 			// important for serialization.
-			return Str.Join(",", mapid, evid, x, y, pag, condition_type, condition_id);
+			return string.Join(",", mapid, evid, x, y, pag, condition_type, condition_id);
 		}
 
 		public void binary_write(global::System.IO.BinaryWriter bw) {

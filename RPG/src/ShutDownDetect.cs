@@ -1,13 +1,5 @@
 using System;
 using System.Linq;
-using CsvHelper;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
-using Object = Java.Lang.Object;
-using Str = System.String;
 
 namespace RPG{
 public static class ShutDownDetect
@@ -92,8 +84,8 @@ public static class ShutDownDetect
 		}
 	}
 
-	static Str markerPath(CrashPhase phase, Int32 counter) {
-		return Str.Format ("{0}_{1:00}.mrk", phase, counter);
+	static string markerPath(CrashPhase phase, Int32 counter) {
+		return string.Format ("{0}_{1:00}.mrk", phase, counter);
 	}
 
 	static void DeleteMarkers (CrashPhase phase)

@@ -3,8 +3,6 @@ namespace Java.Lang
 {
 	public class Object { }
 
-	public sealed class Boolean : Object { }
-
 	/// <summary>A Java exception as Xamarin surfaces it: a .NET exception.</summary>
 	public class Exception : System.Exception
 	{
