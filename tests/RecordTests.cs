@@ -198,7 +198,7 @@ namespace Tests
 		{
 			var command = new EventCommand { parameters = new object[] { 5, 7L, "text", new[] { "a", "b" }, 9 } };
 			command.ReverseDigest();
-			Assert.Equal(new[] { (int)T.ints, (int)T.int64s, (int)T.strings, (int)T.arrays, (int)T.ints }, command.types);
+			Assert.Equal(new[] { (int)ParameterType.ints, (int)ParameterType.int64s, (int)ParameterType.strings, (int)ParameterType.arrays, (int)ParameterType.ints }, command.types);
 			var read = new EventCommand(Reader(command.binary_write));
 			read.DigestParameters();
 			Assert.Equal(command.parameters, read.parameters);
@@ -220,7 +220,7 @@ namespace Tests
 			route.ReverseDigest();
 			route.list[0].ints.Add(3);
 			route.list[0].strings.Add("walk");
-			route.list[0].types = new[] { (int)T.strings, (int)T.ints };
+			route.list[0].types = new[] { (int)ParameterType.strings, (int)ParameterType.ints };
 			var readRoute = new MoveRoute(Reader(route.binary_write));
 			readRoute.DigestParameters();
 			Assert.Equal(new object[] { "walk", 3 }, readRoute.list[0].parameters);

@@ -9,7 +9,7 @@ namespace RPG
 	/// <summary>
 	/// Kinds of the parameters that EventCommand and MoveCommand keep in typed lists.
 	/// </summary>
-	public enum T
+	public enum ParameterType
 	{
 		ints, int64s, strings, bools, sEs, bGMs, moveCommands, moveRoutes, arrays, mEs, bGSs, colors, tones
 	}
@@ -227,45 +227,45 @@ namespace RPG
 			for(int i=0; i < types.Length ; i++)
 			{
 				switch (types [i]) {
-				case (int)T.ints:
+				case (int)ParameterType.ints:
 					list.Add (rotate(ints, true));
 					break;
-				case (int)T.int64s:
+				case (int)ParameterType.int64s:
 					list.Add (rotate(int64s, true));
 					break;
-				case (int)T.strings:
+				case (int)ParameterType.strings:
 					list.Add (rotate(strings, true));
 					break;
-				case (int)T.bools:
+				case (int)ParameterType.bools:
 					list.Add (rotate(bools, true));
 					break;
-				case (int)T.sEs:
+				case (int)ParameterType.sEs:
 					list.Add (rotate(sEs, true));
 					break;
-				case (int)T.bGMs:
+				case (int)ParameterType.bGMs:
 					list.Add (rotate(bGMs, true));
 					break;
-				case (int)T.moveCommands:
+				case (int)ParameterType.moveCommands:
 					list.Add (rotate(moveCommands, true));
 					break;
-				case (int)T.moveRoutes:
+				case (int)ParameterType.moveRoutes:
 					var route=rotate(moveRoutes, true);
 					route.DigestParameters ();
 					list.Add (route);
 					break;
-				case (int)T.arrays:
+				case (int)ParameterType.arrays:
 					list.Add (rotate(arrays, true));
 					break;
-				case (int)T.mEs:
+				case (int)ParameterType.mEs:
 					list.Add (rotate(mEs, true));
 					break;
-				case (int)T.bGSs:
+				case (int)ParameterType.bGSs:
 					list.Add (rotate(bGSs, true));
 					break;
-				case (int)T.colors:
+				case (int)ParameterType.colors:
 					list.Add (rotate(colors, true));
 					break;
-				case (int)T.tones:
+				case (int)ParameterType.tones:
 					list.Add (rotate(tones, true));
 					break;
 				}
@@ -293,44 +293,44 @@ namespace RPG
 			foreach (var obj in parameters) {
 				if (obj is int) {
 					ints.Add ((int)obj);
-					types [i] = (int)T.ints;
+					types [i] = (int)ParameterType.ints;
 				} else if (obj is long) {
 					int64s.Add ((long)obj);
-					types [i] = (int)T.int64s;
+					types [i] = (int)ParameterType.int64s;
 				} else if (obj is string) {
 					strings.Add ((string)obj);
-					types [i] = (int)T.strings;
+					types [i] = (int)ParameterType.strings;
 				} else if (obj is string[]) {
 					arrays.Add ((string[])obj);
-					types [i] = (int)T.arrays;
+					types [i] = (int)ParameterType.arrays;
 				} else if (obj is bool) {
 					bools.Add ((bool)obj);
-					types [i] = (int)T.bools;
+					types [i] = (int)ParameterType.bools;
 				} else if (obj is SE) {
 					sEs.Add ((SE)obj);
-					types [i] = (int)T.sEs;
+					types [i] = (int)ParameterType.sEs;
 				} else if (obj is BGM) {
 					bGMs.Add ((BGM)obj);
-					types [i] = (int)T.bGMs;
+					types [i] = (int)ParameterType.bGMs;
 				} else if (obj is MoveCommand) {
 					moveCommands.Add ((MoveCommand)obj);
-					types [i] = (int)T.moveCommands;
+					types [i] = (int)ParameterType.moveCommands;
 				} else if (obj is MoveRoute) {
 					((MoveRoute)obj).ReverseDigest ();
 					moveRoutes.Add ((MoveRoute)obj);
-					types [i] = (int)T.moveRoutes;
+					types [i] = (int)ParameterType.moveRoutes;
 				} else if (obj is ME) {
 					mEs.Add ((ME)obj);
-					types [i] = (int)T.mEs;
+					types [i] = (int)ParameterType.mEs;
 				} else if (obj is BGS) {
 					bGSs.Add ((BGS)obj);
-					types [i] = (int)T.bGSs;
+					types [i] = (int)ParameterType.bGSs;
 				} else if (obj is MyColor) {
 					colors.Add ((MyColor)obj);
-					types [i] = (int)T.colors;
+					types [i] = (int)ParameterType.colors;
 				} else if (obj is MyTone) {
 					tones.Add ((MyTone)obj);
-					types [i] = (int)T.tones;
+					types [i] = (int)ParameterType.tones;
 				} else {
 					throw new NotSupportedException("Unsupported parameter type");
 				}
@@ -457,28 +457,28 @@ namespace RPG
 			for(int i=0; i < types.Length ; i++)
 			{
 				switch (types [i]) {
-				case (int)T.ints:
+				case (int)ParameterType.ints:
 					list.Add (rotate(ints, true));
 					break;
-				case (int)T.int64s:
+				case (int)ParameterType.int64s:
 					list.Add (rotate(int64s, true));
 					break;
-				case (int)T.strings:
+				case (int)ParameterType.strings:
 					list.Add (rotate(strings, true));
 					break;
-				case (int)T.bools:
+				case (int)ParameterType.bools:
 					list.Add (rotate(bools, true));
 					break;
-				case (int)T.sEs:
+				case (int)ParameterType.sEs:
 					list.Add (rotate(sEs, true));
 					break;
-				case (int)T.bGMs:
+				case (int)ParameterType.bGMs:
 					list.Add (rotate(bGMs, true));
 					break;
-				case (int)T.moveCommands:
+				case (int)ParameterType.moveCommands:
 					list.Add (rotate(moveCommands, true));
 					break;
-				case (int)T.moveRoutes:
+				case (int)ParameterType.moveRoutes:
 					var route=rotate(moveRoutes, true);
 					route.DigestParameters ();
 					list.Add (route);
@@ -509,29 +509,29 @@ namespace RPG
 			foreach (var obj in parameters) {
 				if (obj is int) {
 					ints.Add ((int)obj);
-					types [i] = (int)T.ints;
+					types [i] = (int)ParameterType.ints;
 				} else if (obj is long) {
 					int64s.Add ((long)obj);
-					types [i] = (int)T.int64s;
+					types [i] = (int)ParameterType.int64s;
 				} else if (obj is string) {
 					strings.Add ((string)obj);
-					types [i] = (int)T.strings;
+					types [i] = (int)ParameterType.strings;
 				} else if (obj is bool) {
 					bools.Add ((bool)obj);
-					types [i] = (int)T.bools;
+					types [i] = (int)ParameterType.bools;
 				} else if (obj is SE) {
 					sEs.Add ((SE)obj);
-					types [i] = (int)T.sEs;
+					types [i] = (int)ParameterType.sEs;
 				} else if (obj is BGM) {
 					bGMs.Add ((BGM)obj);
-					types [i] = (int)T.bGMs;
+					types [i] = (int)ParameterType.bGMs;
 				} else if (obj is MoveCommand) {
 					moveCommands.Add ((MoveCommand)obj);
-					types [i] = (int)T.moveCommands;
+					types [i] = (int)ParameterType.moveCommands;
 				} else if (obj is MoveRoute) {
 					((MoveRoute)obj).ReverseDigest ();
 					moveRoutes.Add ((MoveRoute)obj);
-					types [i] = (int)T.moveRoutes;
+					types [i] = (int)ParameterType.moveRoutes;
 				} else {
 					throw new NotSupportedException("Unsupported parameter type");
 				}
