@@ -181,21 +181,20 @@ public abstract class FileManager
         {
             try
             {
-                String x_name = (string)file;
-                long l2 = GetFileSize(x_name);
+                long l2 = GetFileSize(file);
                 string fileOnly = Path.GetFileName(file);
                 string directoryOnly = Path.GetDirectoryName(file);
                 string target_filename = Path.Combine(directoryOnly, fileOnly);
                 if (fm2.FileExists(target_filename))
                 {
-                    if (fm2.GetLastWriteTime(target_filename) > GetLastWriteTime(x_name))
+                    if (fm2.GetLastWriteTime(target_filename) > GetLastWriteTime(file))
                     {
                         directoryOnly += "_isobackup";
                         target_filename = Path.Combine(directoryOnly, fileOnly);
                     }
                     else fm2.RenameFile(target_filename, Path.Combine(directoryOnly + "_isobackup", fileOnly));
                 }
-                using (Stream i = OpenStreamRead(x_name))
+                using (Stream i = OpenStreamRead(file))
                 {
                     using (Stream o = fm2.CreateFile(target_filename))
                     {
@@ -451,21 +450,13 @@ public abstract class FileManager
 
     public void DeleteAll()
     {
-		try
-		{
-            foreach (var dir in GetDirs("*"))
-            {
-                DeleteDirectory(dir);
-            }
-			foreach (var file in GetFiles())
-			{
-				DeleteFile(file);
-			}
-		}
-		catch (Exception)
+        foreach (var dir in GetDirs("*"))
         {
-            // The caller must not take the storage for empty.
-            throw;
+            DeleteDirectory(dir);
+        }
+        foreach (var file in GetFiles())
+        {
+            DeleteFile(file);
         }
     }
 

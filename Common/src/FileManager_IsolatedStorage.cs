@@ -133,7 +133,7 @@ public class FileManager_IsolatedStorage : FileManager
     public override string getWinPath(string path)
     {
         // Isolated-store names are already relative to the store, so no rooting is applied.
-        return (path);
+        return path;
     }
 
     public override bool FileExists(string filename)
@@ -239,9 +239,7 @@ public class FileManager_IsolatedStorage : FileManager
         if (!DirectoryExists(Path.GetDirectoryName(entryFileName)))
             CreateDirectory(Path.GetDirectoryName(entryFileName));
 
-        var stream = storage_isolated.CreateFile(entryFileName);
-            
-        return stream;
+        return storage_isolated.CreateFile(entryFileName);
     }
 
     public override void CopyFile(string source, string target)

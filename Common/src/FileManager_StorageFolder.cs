@@ -207,8 +207,7 @@ public class FileManager_StorageFolder : FileManager
         if (!FileExists(target_filename))
             return;
 
-        string p = getWinPath(target_filename);
-        File.Delete(Path.Combine(p));
+        File.Delete(getWinPath(target_filename));
 
     }
 
@@ -285,9 +284,7 @@ public class FileManager_StorageFolder : FileManager
 
         // File.Create replaces an existing file; the 4096-byte buffer belongs to the returned
         // stream, which the caller must dispose.
-        Stream stream = System.IO.File.Create(getWinPath(entryFileName), 4096); 
-        
-        return stream;
+        return System.IO.File.Create(getWinPath(entryFileName), 4096);
     }
 
     public override void CopyFile(string source, string target)

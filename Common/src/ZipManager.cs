@@ -154,7 +154,7 @@ public class ZipManager_SharpZipLib : ZipManager
                 op += zipEntry.Size;
                 // Progress is the bytes of entries written so far over the total, e.g. a 100-byte
                 // entry out of 400 moves the state to 0.25.
-                longOperationState = (float) op /(float)size;
+                longOperationState = (float)op / size;
             }
 
             longOperationState = 1;
@@ -205,14 +205,14 @@ public class ZipManager_SharpZipLib : ZipManager
                 zipStream.SetLevel(3); //0-9, 9 being the highest level of compression
                 // The single entry is named by the file name alone, so the folder part of
                 // file_name does not appear in the archive.
-                ZipEntry entry = new ZipEntry(ICSharpCode.SharpZipLib.Zip.ZipEntry.CleanName(Path.GetFileName(file_name)));
+                ZipEntry entry = new ZipEntry(ZipEntry.CleanName(Path.GetFileName(file_name)));
                 entry.DateTime = fileManager.GetLastWriteTime(file_name).LocalDateTime;
                 // Zip64 is off, so the entry is written with the classic zip headers and its size
                 // must stay below their 4 GiB limit.
                 zipStream.UseZip64 = UseZip64.Off;
                 zipStream.PutNextEntry(entry);
 
-                using (Stream reader = fileManager.OpenStreamRead((file_name)))
+                using (Stream reader = fileManager.OpenStreamRead(file_name))
                 {
                     reader.CopyTo(zipStream);
                 }
@@ -258,7 +258,7 @@ public class ZipManager_SharpZipLib : ZipManager
         string entryName = filename;
         // Do not allow the entry name to start with a slash, as this will result in the 
         // zip entry containing an empty root folder path segment on extraction
-        entryName = ICSharpCode.SharpZipLib.Zip.ZipEntry.CleanName(entryName);
+        entryName = ZipEntry.CleanName(entryName);
 
         // The entry keeps the file's path as its name, so extraction rebuilds the same folder
         // layout; CleanName also turns backslashes into forward slashes.
@@ -269,7 +269,7 @@ public class ZipManager_SharpZipLib : ZipManager
         zipStream.UseZip64 = UseZip64.Off;
 
         zipStream.PutNextEntry(newEntry);
-        using (Stream streamReader = fileManager.OpenStreamRead((filename)))
+        using (Stream streamReader = fileManager.OpenStreamRead(filename))
         {
             streamReader.CopyTo(zipStream);
         }

@@ -209,7 +209,6 @@ namespace JalraDex
       Exception ex = null;
 
       Register_Callback(request_id, callback);
-      string local_pic_filename = target_file_name;
       try
       {
         string url = prepare_url(api_name, get_as_string);
@@ -229,7 +228,7 @@ namespace JalraDex
         {
           using (WebResponse response = request.EndGetResponse(info.asyncResult))
           using (var istream = response.GetResponseStream())
-          using (var ostream = fileManager.CreateFile(local_pic_filename))
+          using (var ostream = fileManager.CreateFile(target_file_name))
           {
             istream.CopyTo(ostream);
           }
@@ -320,14 +319,13 @@ namespace JalraDex
       HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
       request.Method = "POST";
       request.ContentType = "application/x-www-form-urlencoded";
-      int request_id_copy = request_id;
 
       // One byte per char, so the byte length equals the string length.
       var requestBuffer = EncodeASCII(postdata);
 
       request.KeepAlive = true;
       request.Headers["ContentLength"] = requestBuffer.Length.ToString();
-      RequestInfo info = new RequestInfo(request, request_id_copy, requestBuffer);
+      RequestInfo info = new RequestInfo(request, request_id, requestBuffer);
       info.timeout = defTimeout;
       info.BeginGetRequestStream(onGotRequestStream, info);
     }
@@ -448,11 +446,8 @@ namespace JalraDex
       using (Stream responseStream = response.GetResponseStream())
         if (responseStream != null)
           using (StreamReader sr = new StreamReader(responseStream))
-          {
-            String strContent = sr.ReadToEnd();
-            return (strContent);
-          }
-      return (null);
+            return sr.ReadToEnd();
+      return null;
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using Common;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using System.Globalization;
-using JalraDex;
 
 namespace JalraDex
 {
@@ -121,9 +120,6 @@ namespace JalraDex
             }
             else
             {
-                var host = string.Format("{0}", url.Host);
-                var requestUri =  host;
-
                 SmartRequest.PING(timeout, "pingme.html", (r) =>
                     {
                         is_online_cached = r == "Success";
@@ -184,8 +180,7 @@ namespace JalraDex
             }
             else
             {
-                var s = "Success";
-                onCompleted(s);
+                onCompleted("Success");
             }
         }
 
@@ -575,11 +570,9 @@ namespace JalraDex
 
         public static void GetLastSave(FileManager fileManager, Action<string> onCompleted)
         {
-            GetParams gs2 = new GetParams();
-            gs2.Add(@"token", token);
-            gs2.Add(@"intent", "get_data");
-
-            var gs = gs2; ;
+            GetParams gs = new GetParams();
+            gs.Add(@"token", token);
+            gs.Add(@"intent", "get_data");
 
             if (storageMode == FileStorageMode.AzureBlobStorage)
             {
@@ -608,12 +601,10 @@ namespace JalraDex
 
         public static void GetLastPublicBlob(FileManager fileManager, Action<string> onCompleted, string user_name)
         {
-            GetParams gs2 = new GetParams();
-            gs2.Add(@"token", token);
-            gs2.Add(@"friend_name", user_name);
-            gs2.Add(@"intent", "get_data");
-
-            var gs = gs2;
+            GetParams gs = new GetParams();
+            gs.Add(@"token", token);
+            gs.Add(@"friend_name", user_name);
+            gs.Add(@"intent", "get_data");
 
             if (storageMode == FileStorageMode.AzureBlobStorage)
             {
@@ -643,11 +634,9 @@ namespace JalraDex
 
         public static void SendBlobCSV(FileManager fileManage, string path, Action<string> onCompleted)
         {
-            GetParams gs2 = new GetParams();
-            gs2.Add(@"token", token);
-            gs2.Add(@"intent", "post_data");
-
-            var gs = gs2;
+            GetParams gs = new GetParams();
+            gs.Add(@"token", token);
+            gs.Add(@"intent", "post_data");
 
             if (storageMode == FileStorageMode.AzureBlobStorage)
             {
@@ -656,11 +645,9 @@ namespace JalraDex
         }
         public static void SendSave(FileManager fileManager, string path, Action<string> onCompleted)
         {
-            GetParams gs2 = new GetParams();
-            gs2.Add(@"token", token);
-            gs2.Add(@"intent", "post_data");
-
-            var gs = gs2;
+            GetParams gs = new GetParams();
+            gs.Add(@"token", token);
+            gs.Add(@"intent", "post_data");
 
             if (storageMode == FileStorageMode.AzureBlobStorage)
             {
@@ -710,11 +697,9 @@ namespace JalraDex
 
         public static void SendPublicBlob(FileManager fileManager, string path, Action<string> onCompleted)
         {
-            GetParams gs2 = new GetParams();
-            gs2.Add(@"token", token);
-            gs2.Add(@"intent", "post_data");
-
-            var gs = gs2;
+            GetParams gs = new GetParams();
+            gs.Add(@"token", token);
+            gs.Add(@"intent", "post_data");
 
             if (storageMode == FileStorageMode.AzureBlobStorage)
             {

@@ -26,7 +26,6 @@ namespace Common
 
 			if (this.Mount(false)) {
 				DirectoryRecursiveActionFiles(".", x => {
-					string win_path = getWinPath(x);
 					cached_file_sizes[x] = base.GetFileSize(x);          // don't use the cache
 					cached_write_times[x] = base.GetLastWriteTime(x);    // don't use the cache
 				});

@@ -36,7 +36,7 @@ namespace Common
 			}
 			using (BinaryReader br = file_manager.OpenStreamBinaryRead(file_name)) {
 				while (br.BaseStream.Position != br.BaseStream.Length) {
-					fulllog.Insert(0, (string)br.ReadString());
+					fulllog.Insert(0, br.ReadString());
 				}
 			}
 			return fulllog;

@@ -89,8 +89,7 @@ namespace Common
         {
             if (timedOut)
             {
-                HttpWebRequest webReq = (HttpWebRequest)request;
-                webReq.Abort();
+                request.Abort();
             }
         }
 
