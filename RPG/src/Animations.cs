@@ -274,7 +274,7 @@ namespace RPG {
 		}
 		}
 		#endregion
-#region AnimächÔon
+#region AnimatiOne
 /// <summary>
 /// Contains an animation and the options applied to each moment
 /// </summary>

@@ -39,13 +39,13 @@ namespace RPG
 		public static BattleClip[] LoadArray(BinaryReader br)
 		{
 			int count = br.ReadInt32();
-			BattleClip[] connections = new BattleClip[count];
+			BattleClip[] clips = new BattleClip[count];
 			for (int i = 0; i < count; i++)
 			{
 				if (br.ReadBoolean())
-					connections[i] = new BattleClip(br);
+					clips[i] = new BattleClip(br);
 			}
-			return connections;
+			return clips;
 		}
 
 		public override string ToString()

@@ -26,10 +26,10 @@ namespace RPG
         /// The first argument becomes event_id and the second becomes F, which is the reverse of
         /// the stream order.
         /// </summary>
-        public RumblePoint(Int32 p, Int32 p_2)
+        public RumblePoint(Int32 event_id, Int32 F)
         {
-            event_id = p;
-            F = p_2;
+            this.event_id = event_id;
+            this.F = F;
         }
 
         internal void binary_write(BinaryWriter bw)
