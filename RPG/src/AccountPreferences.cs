@@ -73,7 +73,6 @@ public class AccountPreferences: IBinarizable
 		account = new AccountData(account_number);
 	}
 	public void binary_write(global::System.IO.BinaryWriter bw){
-			Int32 i;
 			bw.Write(fullscreen);
 			bw.Write(stretch);
 			bw.Write(resolution);
@@ -89,10 +88,10 @@ public class AccountPreferences: IBinarizable
 
 			if(broadcast_message_ignore == null) broadcast_message_ignore = new SDictionary<string,global::System.DateTime>();
 
-			bw.Write(((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore).Keys.Count);
-			foreach(string key in ((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore).Keys){
+			bw.Write(broadcast_message_ignore.Keys.Count);
+			foreach(string key in broadcast_message_ignore.Keys){
 				bw.Write(key);
-				bw.Write(((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore)[key].ToBinary());
+				bw.Write(broadcast_message_ignore[key].ToBinary());
 			}
 
 			bw.Write(check_online_messages);
@@ -143,14 +142,14 @@ public class AccountPreferences: IBinarizable
 				{
 					string skey = br.ReadString();
 					global::System.DateTime val = global::System.DateTime.FromBinary (br.ReadInt64());
-						((global::System.Collections.Generic.Dictionary<global::System.String, System.DateTime>)broadcast_message_ignore)[skey] = val;
+						broadcast_message_ignore[skey] = val;
 				}
 
 				this.check_online_messages = br.ReadBoolean();
 
 					this._inputScaleX = br.ReadInt32();
 					this._touchOpacityX = br.ReadInt32();
-					Boolean foo = br.ReadBoolean();
+					br.ReadBoolean(); // unused field
 					// Restaurar ultima resolução se houver alguma mudança.
 					this.resX = br.ReadInt32();
 					this.resY = br.ReadInt32();

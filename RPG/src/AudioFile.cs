@@ -70,8 +70,8 @@ namespace RPG {
         /// </summary>
         public static void WriteEmpty(BinaryWriter bw) {
             bw.Write("");
-            bw.Write((int)0);
-            bw.Write((int)0);
+            bw.Write(0);
+            bw.Write(0);
         }
     }
 

@@ -116,7 +116,7 @@ namespace RPG
 				{ Path.Combine("audio","bgs"), BGSlist}, { Path.Combine("audio","me"), MElist }
 		    };
 			
-			Texture2D tex = Content.Load<Texture2D>("Graphics/eve");
+			Content.Load<Texture2D>("Graphics/eve");
 		}
 		
 		/// <summary>
@@ -543,8 +543,7 @@ namespace RPG
             if (soundLock) return null;
 			try
 			{
-			    SoundEffect t = Content.Load<SoundEffect> (path);
-			    return t;
+			    return Content.Load<SoundEffect> (path);
 			}
 			catch (Exception)
 			{

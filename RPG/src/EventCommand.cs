@@ -274,7 +274,6 @@ namespace RPG
 		}
 		public void ReverseDigest()
 		{
-			var parameters = this.parameters;
 			types = new int[parameters.Length];
 			ints = new List<int>() ;
 			int64s = new List<long>() ;

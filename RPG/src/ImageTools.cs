@@ -52,7 +52,7 @@ namespace RPG
 			EffectParameter	effectParameter = effect.Parameters["MatrixTransform"];
 			Matrix projection;
 
-			Matrix.CreateOrthographicOffCenter (0, (float)Width, (float)Height, 0f, 0f, 1f, out projection);
+			Matrix.CreateOrthographicOffCenter (0, Width, Height, 0f, 0f, 1f, out projection);
 			projection.M41 += -0.5f * projection.M11;
 			projection.M42 += -0.5f * projection.M22;
 			Matrix halfPixelOffset = Matrix.Identity;
@@ -101,7 +101,7 @@ namespace RPG
 			for (int i = 0; i < immagineData.Length; i++) {
 				vec3 hsv = new vec3(immagineData [i].X + delta, immagineData [i].Y, immagineData [i].Z);
 				float[] rgb = HSVtoRGB (hsv);
-				emptydata [i] = new Color ((float)rgb [0], (float)rgb [1], (float)rgb [2], (float)(emptydata [i].A / 255f));
+				emptydata [i] = new Color (rgb [0], rgb [1], rgb [2], emptydata [i].A / 255f);
 			}
 			
 			output.SetData (emptydata);
@@ -140,8 +140,8 @@ namespace RPG
 			float g = color.G / 255f;
 			float b = color.B / 255f;
 			
-			float v_max = (float)Math.Max (Math.Max (r, g), b); // value
-			float v_min = (float)Math.Min (Math.Min (r, g), b);
+			float v_max = Math.Max (Math.Max (r, g), b); // value
+			float v_min = Math.Min (Math.Min (r, g), b);
 			float C = v_max - v_min; // chroma
 			
 			float H; // hue

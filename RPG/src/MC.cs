@@ -76,17 +76,14 @@ namespace RPG
 			}
 			
 			if (obj is SpriteFont) {
-				SpriteFont fnt = (obj as SpriteFont);
 				return 1 / 1024;
 			}
 			
 			if (obj is SoundEffect) {
-				SoundEffect sfx = (obj as SoundEffect);
 				return 0;
 			}
 			
 			if (obj is Song) {
-				Song sng = (obj as Song);
 				return 0;
 			}
 

@@ -196,11 +196,7 @@ namespace RPG
 					}
 					if (pathToCheck.StartsWith (RootDirectory))
 						pathToCheck = pathToCheck.Substring (RootDirectory.Length + 1);
-					System.IO.Stream stream = null;
-					{
-						stream = base.OpenStream (Path.ChangeExtension (pathToCheck, null));
-					}
-					return stream;
+					return base.OpenStream (Path.ChangeExtension (pathToCheck, null));
 				} catch (Microsoft.Xna.Framework.Content.ContentLoadException) {
 					// no modification? sure, fine.
 				}
@@ -209,8 +205,7 @@ namespace RPG
 			if (preferCloudSync && FileTools.Content.FileExists (fileName))
 				return FileTools.Content.OpenStreamRead (fileName);
 			else {
-				System.IO.Stream stream = base.OpenStream (assetName_noxnb);
-				return stream;
+				return base.OpenStream (assetName_noxnb);
 			}
 		}
 

@@ -159,7 +159,7 @@ namespace RPG
         /// </summary>
         public void binary_read(BinaryReader br)
         {
-            this.type = (DistributionType)br.ReadInt32(); ;
+            this.type = (DistributionType)br.ReadInt32();
             this.value = br.ReadSingle();
             this.delta = br.ReadSingle();
         }

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using RPG;
 
 namespace RPG
 {
@@ -103,13 +102,12 @@ namespace RPG
 		private void apply_se_volume_change()
 		{
 			if (SE != null)
-				SE.Volume = Math.Min(1f, Math.Max(0f, (float)calc_exp(SEvolume * soundVolume)));
+				SE.Volume = Math.Min(1f, Math.Max(0f, calc_exp(SEvolume * soundVolume)));
 		}
 
 		private float calc_exp(float x)
 		{
-			float final_volume = (float)((Math.Pow(2, ((x * 100 - 100f) / 20f)) - 0.03) * (1.03));
-			return final_volume;
+			return (float)((Math.Pow(2, ((x * 100 - 100f) / 20f)) - 0.03) * (1.03));
 
 		}
 
@@ -147,7 +145,7 @@ namespace RPG
 					BGStime += 16;
 					float current_volume = MathHelper.Lerp(1, 0,
 						BGStime * 1f / BGSfadeoff);
-					{ this.bgs_fade_factor = this.round(current_volume, .05f); }
+					this.bgs_fade_factor = this.round(current_volume, .05f);
 					apply_bgs_volume_change();
 					if (this.bgs_fade_factor <= 0f)
 					{
@@ -171,7 +169,7 @@ namespace RPG
 				{
 					BGMtime += 16;
 					float current_volume = MathHelper.Lerp(1,0, Math.Min(BGMtime * 1f / BGMfadeoff, 1f));
-					{ this.bgm_fade_factor = (round(current_volume, .05f)); }
+					this.bgm_fade_factor = round(current_volume, .05f);
 					apply_bgm_volume_change();
 					if (this.bgm_fade_factor <= .05f)
 					{
@@ -195,7 +193,7 @@ namespace RPG
 					MEtime += 16;
 					float current_volume = MathHelper.Lerp(1, 0,
 						Math.Min(MEtime * 1f / MEfadeoff, 1f));
-					{ this.me_fade_factor = round(current_volume, .05f); }
+					this.me_fade_factor = round(current_volume, .05f);
 					apply_me_volume_change();
 					if (me_fade_factor <= .05)
 					{
@@ -310,7 +308,7 @@ namespace RPG
 			try
 			{
 				var i = effect.CreateInstance();
-				i.Volume = (Math.Min(1f, Math.Max(0f, (float)calc_exp(soundVolume))));
+				i.Volume = (Math.Min(1f, Math.Max(0f, calc_exp(soundVolume))));
 				i.Play();
 				instance_list.Add(new WeakReference(i));
 				this.recently_played_sounds[name] = 10;
@@ -453,8 +451,8 @@ namespace RPG
 			}
 			SE = SS.CreateInstance();
 			instance_list.Add(new WeakReference(SE));
-			SE.Pitch = ((float)pitch - 100f) / 100f;
-			SEvolume = ((float)volume) / 100f;
+			SE.Pitch = (pitch - 100f) / 100f;
+			SEvolume = volume / 100f;
 			apply_se_volume_change();
 			try
 			{
@@ -490,7 +488,7 @@ namespace RPG
 			BGM = Mu;
 			BGMfading = false;
 			this.bgm_fade_factor=1;
-			BGMvolume = ((float)volume) / 100f;
+			BGMvolume = volume / 100f;
 
 
 			if (MediaPlayer.Queue.ActiveSong == ME)
@@ -537,8 +535,8 @@ namespace RPG
 
 			this.bgs_fade_factor =1;
 			BGSfading = false;
-			BGS.Pitch = ((float)pitch - 100f) / 100f;
-			BGSvolume = ((float)volume) / 100f;
+			BGS.Pitch = (pitch - 100f) / 100f;
+			BGSvolume = volume / 100f;
 
 			apply_bgs_volume_change();
 
@@ -563,7 +561,7 @@ namespace RPG
 			ME = Mu;
 			me_fade_factor=1;
 			MEfading = false;
-			MEvolume = ((float)volume) / 100f;
+			MEvolume = volume / 100f;
 
 			MediaPlayer_Now_Playing = ME;
 			if (MediaPlayer.GameHasControl)
@@ -709,11 +707,11 @@ namespace RPG
 		{
 			get
 			{
-				return (int)((this.musicVolume * 100));
+				return (int)(this.musicVolume * 100);
 			}
 			set
 			{
-				this.musicVolume = (float)(value / 100.0f);
+				this.musicVolume = value / 100.0f;
 			}
 		}
 
@@ -721,11 +719,11 @@ namespace RPG
 		{
 			get
 			{
-				return (int)((this.soundVolume * 100));
+				return (int)(this.soundVolume * 100);
 			}
 			set
 			{
-				this.soundVolume = (float)(value / 100.0f);
+				this.soundVolume = value / 100.0f;
 			}
 		}
 

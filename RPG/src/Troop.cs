@@ -69,11 +69,11 @@ namespace RPG
             bw.Write(name);
             // Write order mirrors binary_read: the count first, then each record, so the reader
             // knows how many to expect.
-            int l = (int)members.Length;
+            int l = members.Length;
             bw.Write(l);
             for (int i = 0; i < l; i++)
                 members[i].binary_write(bw);
-            l = (int)pages.Length;
+            l = pages.Length;
             bw.Write(l);
             for (int i = 0; i < l; i++)
                 pages[i].binary_write(bw);
